@@ -1,0 +1,10 @@
+namespace Common
+{
+	/// <summary>
+	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
+	/// </summary>
+	[Config(assetBundle = "DropConfig", prefab = "DropConfig")]
+	public class DropConfigHolder: ConfigHolder<DropConfig>
+	{
+	}
+}

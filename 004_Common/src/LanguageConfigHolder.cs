@@ -1,0 +1,10 @@
+namespace Common
+{
+	/// <summary>
+	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
+	/// </summary>
+	[Config(assetBundle = "LanguageConfig", prefab = "LanguageConfig")]
+	public class LanguageConfigHolder: ConfigHolder<LanguageConfig>
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace Common
+{
+	/// <summary>
+	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
+	/// </summary>
+	[Config(assetBundle = "RemoteControlConfig", prefab = "RemoteControlConfig")]
+	public class RemoteControlConfigHolder: ConfigHolder<RemoteControlConfig>
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace Common
+{
+	/// <summary>
+	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
+	/// </summary>
+	[Config(assetBundle = "SkinConfig", prefab = "SkinConfig")]
+	public class SkinConfigHolder: ConfigHolder<SkinConfig>
+	{
+	}
+}

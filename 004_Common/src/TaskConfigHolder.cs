@@ -1,0 +1,10 @@
+namespace Common
+{
+	/// <summary>
+	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
+	/// </summary>
+	[Config(assetBundle = "TaskConfig", prefab = "TaskConfig")]
+	public class TaskConfigHolder: ConfigHolder<TaskConfig>
+	{
+	}
+}
