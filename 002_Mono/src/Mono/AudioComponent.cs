@@ -26,8 +26,8 @@ namespace Mono
             // requests once all hold a clip.
             _effectAudioDataArray = new AudioData[10];
             _nameToID = new Dictionary<string, int>();
-            List<AudioConfig> configs = ConfigComponent.Instance.GetAll<AudioConfig>();
-            for (int i = 0; i < configs.Count; i++)
+            AudioConfig[] configs = ConfigComponent.Instance.GetAll<AudioConfig>();
+            for (int i = 0; i < configs.Length; i++)
             {
                 // When several configs share a clipName, the first one in the table wins.
                 if (!_nameToID.ContainsKey(configs[i].clipName))

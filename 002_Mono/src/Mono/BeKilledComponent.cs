@@ -1,4 +1,5 @@
 using System;
+using Core;
 using Common;
 using FairyGUI;
 using Model;

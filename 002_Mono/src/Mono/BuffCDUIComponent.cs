@@ -26,7 +26,7 @@ namespace Mono
             {
                 // For example, with a config value of 20, two stacks give 0.2 + 0.16 = 0.36, shown
                 // as "-36%".
-                float v = progress * ConfigComponent.Instance.Get<BuffConfig>(2003).value * 0.01f;
+                float v = progress * ConfigComponent.Instance.Get<BuffConfig>(2004).value * 0.01f;
                 progress -= v;
                 value += v;
             }

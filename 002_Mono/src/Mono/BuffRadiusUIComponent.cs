@@ -16,8 +16,6 @@ namespace Mono
         public void UpdateBuff()
         {
             Model.Item item = GamePlayComponent.Instance.roleComponent.TempBagComponent.GetItem(2003);
-            // This reads the same config id, 2003, that the cooldown counter reads, although it
-            // reads bag item 2003.
             _gTextField.text = string.Format("+{0}%",  ConfigComponent.Instance.Get<BuffConfig>(2003).value * item.count);
         }
     }

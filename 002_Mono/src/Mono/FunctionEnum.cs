@@ -40,4 +40,23 @@ namespace Mono
         Left = 2,
         Down = 3,
     }
+
+    /// <summary>
+    /// Drop table IDs that DropHelper.Drop rolls for a random buff, drone or remote control.
+    /// </summary>
+    public static class DropShopType
+    {
+        public const int Buff = 2;
+        public const int Drone = 3;
+        public const int RemoteControl = 5;
+    }
+
+    /// <summary>
+    /// Buff table IDs.
+    /// </summary>
+    public enum BuffShopType
+    {
+        Attack = 2001,
+        Detection = 2003,
+    }
 }

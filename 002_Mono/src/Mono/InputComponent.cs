@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Mono
 {
     /// <summary>
-    /// Turns mouse or touch drags into DirectionInput events carrying a direction and a rotation
+    /// Turns mouse or touch drags into OnTouchMove events carrying a direction and a rotation
     /// sign.
     /// </summary>
     public class InputComponent : Entity
@@ -76,7 +76,7 @@ namespace Mono
                             dir = Input.mousePosition.x < Screen.width * 0.5f ? 1 : -1;
                             break;
                     }
-                    EventManager.Instance.Dispatch(CustomEventType.DirectionInput, _currentInputDir, dir);
+                    EventManager.Instance.Dispatch(CustomEventType.OnTouchMove, _currentInputDir, dir);
                     _lastInputDir = _currentInputDir;
                     _pressTime = _responseTime;
                     _pressPos = Input.mousePosition;

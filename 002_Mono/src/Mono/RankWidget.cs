@@ -1,3 +1,4 @@
+using Core;
 using FairyGUI;
 using Common;
 using Model;

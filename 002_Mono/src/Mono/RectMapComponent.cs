@@ -298,7 +298,7 @@ namespace Mono
         /// <summary>
         /// 清掉某个格子的障碍
         /// </summary>
-        public void DelBarrier(Vector3 worldPos, bool isNeighbor)
+        public void DelBarrier(Vector3 worldPos, bool isNeighbor = false)
         {
             Vector3Int cellPos = WorldToCell(worldPos);
             DelBarrier(cellPos, isNeighbor);

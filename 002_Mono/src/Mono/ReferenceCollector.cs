@@ -54,4 +54,11 @@ namespace Mono
             }
         }
     }
+
+    [Serializable]
+    public class ReferenceCollectorData
+    {
+        public string key;
+        public UnityEngine.Object gameObject;
+    }
 }

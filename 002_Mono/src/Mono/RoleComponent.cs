@@ -1188,7 +1188,7 @@ namespace Mono
         {
             // In General mode only the alive flag, trail and curse are restored. The level, bag
             // and position are kept.
-            if (gamePlayModel == GamePlayModel.General)
+            if (gamePlayModel == GamePlayModel.EatChicken)
             {
                 _roleInfo.isAlive = true;
                 _trailComponent.Resurrection();
@@ -1238,7 +1238,7 @@ namespace Mono
                 Game.Instance.root.GetComponent<ParticleComponent>().Play("Death", "Death", Define.effect, transform.position);
                 if (!_isEnemy)
                 {
-                    if (GamePlayComponent.Instance.gamePlayModel == GamePlayModel.General)
+                    if (GamePlayComponent.Instance.gamePlayModel == GamePlayModel.EatChicken)
                     {
                         //判断是否为最后1掌
                         if (!_roleInfo.ADMark && source != null && GamePlayComponent.Instance.rectMapComponent.currentGameTime > 30)
@@ -1295,7 +1295,7 @@ namespace Mono
 
         private async void Death()
         {
-            if (GamePlayComponent.Instance.gamePlayModel == GamePlayModel.General)
+            if (GamePlayComponent.Instance.gamePlayModel == GamePlayModel.EatChicken)
             {
                 // In General mode death is final and the role is disposed.
                 Dispose();
@@ -1326,7 +1326,7 @@ namespace Mono
             // frame has finished first.
             await TimerComponent.Instance.WaitFrameAsync();
             await TimerComponent.Instance.WaitFrameAsync();
-            Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.OpenSettlement, new object[] { false });
+            Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.GameOver, new object[] { false });
         }
         #endregion
 
@@ -1446,7 +1446,7 @@ namespace Mono
             // A kill rewards the killer with extra trail time.
             AddHP(ConfigComponent.Instance.constantConfig.killAddTime);
 
-            Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.OnHPAction, new object[] { _roleInfo, beKilledRoleComponent.roleInfo });
+            Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.Kill, new object[] { _roleInfo, beKilledRoleComponent.roleInfo });
 
         }
 
@@ -1529,7 +1529,7 @@ namespace Mono
             if (_tempBagComponent.GetItem(buffId).count < ConfigComponent.Instance.Get<BuffConfig>(buffId).maxCount)
             {
                 _tempBagComponent.AddItem(buffId, 1);
-                Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.RandomBuff, new object[] { buffId, isEnemy });
+                Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.GetBuff, new object[] { buffId, isEnemy });
 
                 // Attack bonus = baseAttack × Attack buff count × value / 100, recalculated from
                 // the full count each time.

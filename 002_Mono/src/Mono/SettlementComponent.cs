@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Mono
 {
-    [ResBinding("Main","Settlement")]
+    [ResBinding(assetBundle = "Main", resource = "Settlement")]
     public class SettlementComponent : UIComponent
     {
         private GLoader _labelLoader;
@@ -57,7 +57,7 @@ namespace Mono
         public override void Show()
         {
             base.Show();
-            Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.UpdateRankList,UpdateRankList);
+            Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.RefreshPlayersInfo,UpdateRankList);
 
             // Shows a rewarded ad on entry only when the player's ADMark is set and an ad is
             // loaded; the callback result is ignored.
@@ -88,7 +88,7 @@ namespace Mono
         public override void Hide()
         {
             base.Hide();
-            Core.Singleton<EventManager>.Instance.RemoveEventListener(CustomEventType.UpdateRankList,UpdateRankList);
+            Core.Singleton<EventManager>.Instance.RemoveEventListener(CustomEventType.RefreshPlayersInfo,UpdateRankList);
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace Mono
             
             // The return path also adds this match's kills to the lifetime total.
             Singleton<PlayerPrefsServices>.sharedInstance.playerBaseData.killCount+=GamePlayComponent.Instance.roleComponent.roleInfo.killCount;
-            if (GamePlayComponent.Instance.gamePlayModel ==GamePlayModel.SingleFight)
+            if (GamePlayComponent.Instance.gamePlayModel ==GamePlayModel.EatChicken)
             {
                 // Per-mode kill count is overwritten with this match's kills rather than summed,
                 // so task 6 or 7 checks a single-match best.
@@ -208,7 +208,7 @@ namespace Mono
                     
                     // Win counters only grow here, so each call to RefreshTitle at rank 1 counts
                     // one more win.
-                    if (GamePlayComponent.Instance.gamePlayModel ==GamePlayModel.SingleFight)
+                    if (GamePlayComponent.Instance.gamePlayModel ==GamePlayModel.EatChicken)
                     {
                         Singleton<PlayerPrefsServices>.sharedInstance.playerBaseData.model1winCount++;
                         TaskComponent.Instance.Finish(1,Singleton<PlayerPrefsServices>.sharedInstance.playerBaseData.model1winCount);

@@ -8,7 +8,7 @@ using UnityEngine;
 
 namespace Mono
 {
-    [ResBinding("Main","Skin")]
+    [ResBinding(assetBundle = "Main", resource = "Skin")]
     public class SkinComponent : UIComponent
     {
         private GButton _closeGButton;

@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Mono
 {
-    [ResBinding("Main","SkinItem")]
+    [ResBinding(assetBundle = "Main", resource = "SkinItem")]
     public class SkinItem : UIComponent
     {
         private GLoader _gLoader;

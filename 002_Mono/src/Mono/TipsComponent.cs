@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace Mono
 {
-    [ResBinding("Main","Tips")]
+    [ResBinding(assetBundle = "Main", resource = "Tips")]
     public class TipsComponent:UIComponent
     {
         private Stack<GTextField>  _textStack;

@@ -35,7 +35,7 @@ namespace Mono
         /// Opens a full-screen panel in a pooled window. One instance per type is kept, so opening
         /// again rebinds the existing panel to a new view.
         /// </summary>
-        public async CTask<T> LoadingAndOpen<T>(bool isFromPool = false, WindowAnimationType windowAnimationType = WindowAnimationType.Scale) where T : UIComponent, new()
+        public async CTask<T> LoadingAndOpen<T>(bool isFromPool = false, WindowAnimationType animationType = WindowAnimationType.Scale) where T : UIComponent, new()
         {
             try
             {
@@ -77,7 +77,7 @@ namespace Mono
                 {
                     // The window is fetched only after Init succeeds, so a failed Init never
                     // occupies a window.
-                    UIWindow window = GetIdleWindow(windowAnimationType);
+                    UIWindow window = GetIdleWindow(animationType);
                     window.Show(uiPanel, UILayer.Base);
                     return uiPanel;
                 }

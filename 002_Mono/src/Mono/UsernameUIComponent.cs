@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Mono
 {
-    [ResBinding("Main","Username")]
+    [ResBinding(assetBundle = "Main", resource = "Username")]
     public class UsernameUIComponent:UIComponent
     {
         private GTextField _nameTextField;
