@@ -89,10 +89,11 @@ namespace FairyGUI
         {
             if (_virtual)
             {
-                // As in FairyGUI, a looping list reads the index in the copy that holds the first rendered item.
+                // As in FairyGUI, a looping list reads the index in the copy that holds the first rendered
+                // item, and a virtual list always scrolls the item to the first position.
                 int vi = _loop && _numItems > 0 ? (int)Math.Floor((float)_firstIndex / _numItems) * _numItems + index : index;
                 float size = ItemSize();
-                scrollPane.ScrollToView(vi * size, size, setFirst);
+                scrollPane.ScrollToView(vi * size, size, true);
             }
             else
             {

@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Core;
+using FairyGUI;
+using Model;
+using Mono;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the host does (main camera, the start object) on a fresh save folder, and
+/// drives it frame by frame.
+/// </summary>
+public static class TestGame
+{
+    public static void Clean(string dataPath = null)
+    {
+        EngineLoop.Reset();
+        Game.Instance.Dispose();
+        // A new process starts with fresh singletons; the saved data stays in the folder.
+        ResetSingleton<PlayerPrefsServices>();
+        ResetSingleton<EventManager>();
+        Application.persistentDataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "arena-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Application.persistentDataPath);
+        Define.AIModel = false;
+        Define.Pause = false;
+    }
+
+    /// <summary>
+    /// Boots through the start and runs until the main menu and the backdrop match are up.
+    /// </summary>
+    public static void Start(string dataPath = null)
+    {
+        Clean(dataPath);
+        GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
+        camera.AddComponent<Camera>().orthographic = true;
+        new GameObject("Init").AddComponent<Init>();
+        RunUntil(() => UIManager.Instance?.GetComponent<MainUIComponent>()?.isShow == true
+            && GamePlayComponent.Instance.allRoleComponents.Count == Define.Number && !GamePlayComponent.Instance.inLocking, 600);
+    }
+
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            EngineLoop.Step();
+        }
+    }
+
+    public static void Seconds(float seconds) => Frames((int)(seconds * 60));
+
+    public static void RunUntil(Func<bool> done, int maxFrames = 3600)
+    {
+        for (int i = 0; i < maxFrames && !done(); i++)
+        {
+            EngineLoop.Step();
+        }
+        Assert.True(done(), "condition not reached in " + maxFrames + " frames");
+    }
+
+    public static GObject Find(GComponent view, string path)
+    {
+        GObject found = view;
+        foreach (string name in path.Split('/'))
+        {
+            found = found.asCom.GetChild(name);
+            Assert.True(found != null, "no child " + name + " in " + path);
+        }
+        return found;
+    }
+
+    /// <summary>
+    /// A player's click: a check button flips and reports the change, then the click.
+    /// </summary>
+    public static void Click(GComponent view, string path)
+    {
+        GObject target = Find(view, path);
+        GButton button = target.asButton;
+        if (button != null && button.mode == ButtonMode.Check)
+        {
+            button.selected = !button.selected;
+            button.onChanged.Call();
+        }
+        target.onClick.Call();
+        Frames(1);
+    }
+
+    private static void ResetSingleton<T>() where T : class, new()
+    {
+        typeof(Singleton<T>).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+}
