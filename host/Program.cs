@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static class Program
 {
-    private const string Help = "commands: run N | seconds S | click PATH | type PATH TEXT | mouse down|move|up [X Y] | key K | screen | quit";
+    private const string Help = "commands: run N | seconds S | click PATH (a check button toggles) | type PATH TEXT | mouse down|move|up [X Y] | key K | screen | quit";
 
     public static void Main(string[] args)
     {
@@ -56,7 +56,7 @@ public static class Program
                 Frames((int)(float.Parse(words[1], CultureInfo.InvariantCulture) * 60));
                 break;
             case "click":
-                Click(Find(words[1]));
+                Find(words[1]).onClick.Call();
                 Frames(1);
                 break;
             case "type":
@@ -106,20 +106,6 @@ public static class Program
     }
 
     /// <summary>
-    /// A click as a player makes it: a check button flips and reports the change, then the click.
-    /// </summary>
-    private static void Click(GObject target)
-    {
-        GButton button = target.asButton;
-        if (button != null && button.mode != ButtonMode.Common)
-        {
-            button.selected = button.mode == ButtonMode.Radio || !button.selected;
-            button.onChanged.Call();
-        }
-        target.onClick.Call();
-    }
-
-    /// <summary>
     /// PATH is child names joined by '/': the first is looked for anywhere on screen, the rest one
     /// level at a time below it.
     /// </summary>
@@ -139,7 +125,7 @@ public static class Program
         for (int i = parent.numChildren - 1; i >= 0; i--)
         {
             GObject child = parent.GetChildAt(i);
-            if (!child.visible)
+            if (!child.onStage)
             {
                 continue;
             }
@@ -161,7 +147,7 @@ public static class Program
         for (int i = 0; i < parent.numChildren; i++)
         {
             GObject child = parent.GetChildAt(i);
-            if (!child.visible)
+            if (!child.onStage || child.alpha <= 0)
             {
                 continue;
             }

@@ -16,15 +16,17 @@ using Xunit;
 /// </summary>
 public static class TestGame
 {
-    public static void Clean(string dataPath = null)
+    public static void Clean(string dataPath = null, SystemLanguage language = SystemLanguage.English)
     {
         EngineLoop.Reset();
         Game.Instance.Dispose();
         // A new process starts with fresh singletons; the saved data stays in the folder.
         ResetSingleton<PlayerPrefsServices>();
         ResetSingleton<EventManager>();
+        typeof(AnyThinkAds.Api.ATRewardedVideo).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Application.persistentDataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "arena-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Application.persistentDataPath);
+        Application.systemLanguage = language;
         Define.AIModel = false;
         Define.Pause = false;
     }
@@ -32,15 +34,17 @@ public static class TestGame
     /// <summary>
     /// Boots through the start and runs until the main menu and the backdrop match are up.
     /// </summary>
-    public static void Start(string dataPath = null)
+    public static void Start(string dataPath = null, SystemLanguage language = SystemLanguage.English)
     {
-        Clean(dataPath);
+        Clean(dataPath, language);
         GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.AddComponent<Camera>().orthographic = true;
         new GameObject("Init").AddComponent<Init>();
         RunUntil(() => UIManager.Instance?.GetComponent<MainUIComponent>()?.isShow == true
             && GamePlayComponent.Instance.allRoleComponents.Count == Define.Number && !GamePlayComponent.Instance.inLocking, 600);
     }
+
+    public static GComponent Menu => UIManager.Instance.GetComponent<MainUIComponent>().mainView;
 
     public static void Frames(int count)
     {
@@ -72,19 +76,9 @@ public static class TestGame
         return found;
     }
 
-    /// <summary>
-    /// A player's click: a check button flips and reports the change, then the click.
-    /// </summary>
     public static void Click(GComponent view, string path)
     {
-        GObject target = Find(view, path);
-        GButton button = target.asButton;
-        if (button != null && button.mode == ButtonMode.Check)
-        {
-            button.selected = !button.selected;
-            button.onChanged.Call();
-        }
-        target.onClick.Call();
+        Find(view, path).onClick.Call();
         Frames(1);
     }
 

@@ -78,7 +78,7 @@ namespace Mono
             }
             
             // This is added on every Init with no matching removal in this class.
-            Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.RefreshSkin, RefreshSkin);
+            Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.RefreshCustomImage, RefreshSkin);
             RefreshSkin(null);
             return base.Init();
         }

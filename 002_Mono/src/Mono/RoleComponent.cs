@@ -1530,6 +1530,7 @@ namespace Mono
             {
                 _tempBagComponent.AddItem(buffId, 1);
                 Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.GetBuff, new object[] { buffId, isEnemy });
+                Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.DroneLvUp);
 
                 // Attack bonus = baseAttack × Attack buff count × value / 100, recalculated from
                 // the full count each time.

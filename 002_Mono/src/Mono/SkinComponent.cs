@@ -105,15 +105,14 @@ namespace Mono
             {
                 if (droneID == _droneSkinConfigs[i].configID)
                 {
-                    // For the first skin the list scrolls to Count, which in the loop is the same
-                    // item, keeping a slot to its left.
+                    // The slot left of the first skin is the last one, at Count - 1 in the loop.
                     if (i == 0)
                     {
-                        _droneGList.ScrollToView(_droneSkinConfigs.Count);
+                        _droneGList.ScrollToView(_droneSkinConfigs.Count - 1);
                     }
                     else
                     {
-                        _droneGList.ScrollToView(i);
+                        _droneGList.ScrollToView(i - 1);
                     }
                     break;
                 }
@@ -126,11 +125,11 @@ namespace Mono
                 {
                     if (i == 0)
                     {
-                        _remoteGList.ScrollToView(_remoteControlSkinConfigs.Count);
+                        _remoteGList.ScrollToView(_remoteControlSkinConfigs.Count - 1);
                     }
                     else
                     {
-                        _remoteGList.ScrollToView(i);
+                        _remoteGList.ScrollToView(i - 1);
                     }
                     break;
                 }
