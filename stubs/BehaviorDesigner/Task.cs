@@ -24,11 +24,7 @@ namespace BehaviorDesigner.Runtime.Tasks
         // One visit: OnStart on entry, OnUpdate, OnEnd when it stops running.
         internal TaskStatus Run()
         {
-            if (!_running)
-            {
-                _running = true;
-                OnStart();
-            }
+            Enter();
             TaskStatus status = OnUpdate();
             if (status != TaskStatus.Running)
             {
@@ -38,7 +34,7 @@ namespace BehaviorDesigner.Runtime.Tasks
             return status;
         }
 
-        // Entry without an update, for a branch re-entered by a conditional abort.
+        // Entry (OnStart) unless already running.
         internal void Enter()
         {
             if (!_running)

@@ -51,6 +51,9 @@ namespace Mono
         private Vector3Int _cellPosition;
         private bool _propGenerateCD;
 
+        // The energy item of the item table, left where a role is killed.
+        private const int EnergyItemID = 1005;
+
         [CustomMethod(CustomMethodType.Awake)]
         public async void Awake()
         {
@@ -417,9 +420,18 @@ namespace Mono
             }
         }
         
+        /// <summary>
+        /// Leaves an energy prop in the cell where a role was killed.
+        /// </summary>
         public async CTask<PropComponent> GenerateAddEnergyProp(Vector3Int cellPos)
         {
-            return null;
+            var prop = await ComponentHelper.Fetch<PropComponent, int, Vector3>(
+                EnergyItemID,
+                _rectMapComponent.CellToWorld(cellPos) + _rectMapComponent.offset,
+                Game.Instance.root,
+                Define.root);
+            _allPropComponents.Add(prop);
+            return prop;
         }
     }
 }
