@@ -1,4 +1,4 @@
-// Stand-in for FairyGUI: UIPackage, read from the package's JSON description (notes/COMMON.md §6) and building GObject trees.
+// Stand-in for FairyGUI: UIPackage, read from the package's JSON description and building GObject trees.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,7 +107,8 @@ namespace FairyGUI
             }
         }
 
-        // Keys of COMMON.md §6, plus optional x, y, width, height and a list's "layout" ("row" = horizontal).
+        // A child's keys: name, type, text, data (custom data), visible, mode, selected, icon, src,
+        // defaultItem, value, max, transitions, children, x, y, width, height, a list's "layout" ("row" = horizontal).
         private void Apply(GObject obj, JObject d)
         {
             if (Has(d, "name")) obj.name = (string)d["name"];
