@@ -18,8 +18,8 @@ public static class TestGame
 {
     public static void Clean(string dataPath = null, SystemLanguage language = SystemLanguage.English)
     {
-        EngineLoop.Reset();
         Game.Instance.Dispose();
+        EngineLoop.Reset();
         // A new process starts with fresh singletons; the saved data stays in the folder.
         ResetSingleton<PlayerPrefsServices>();
         ResetSingleton<EventManager>();
@@ -45,6 +45,20 @@ public static class TestGame
     }
 
     public static GComponent Menu => UIManager.Instance.GetComponent<MainUIComponent>().mainView;
+
+    public static GamePlayComponent Play => GamePlayComponent.Instance;
+
+    public static RoleComponent Player => GamePlayComponent.Instance.roleComponent;
+
+    /// <summary>
+    /// Boots and presses Start on the menu, then runs until the match is built.
+    /// </summary>
+    public static void StartMatch(string dataPath = null)
+    {
+        Start(dataPath);
+        Click(Menu, "b1");
+        RunUntil(() => !Define.AIModel && !GamePlayComponent.Instance.inLocking && UIManager.Instance.GetComponent<MainUIComponent>() == null, 600);
+    }
 
     public static void Frames(int count)
     {

@@ -46,7 +46,7 @@ namespace Common
                 {
                     response = await this.httpClient.PutAsync(url, null);
                 }
-                return response.ToString();
+                return await response.Content.ReadAsStringAsync();
             }
             catch (Exception e)
             {

@@ -10,7 +10,7 @@ namespace Core
         // True while the backdrop match of computer roles runs behind the main menu.
         public static bool AIModel;
 
-        // Holds the entities' Update, FixedUpdate and LateUpdate methods (see EventSystem).
+        // Set by the debug keys (Test1Component).
         public static bool Pause;
 
         // Parents for props and for effects, bullets and audio sources: children "Root" and

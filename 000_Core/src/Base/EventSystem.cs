@@ -50,25 +50,18 @@ namespace Core
         }
 
         /// <summary>
-        /// FixedUpdate, Update, then TransientUpdate methods; while Define.Pause is set only the
-        /// TransientUpdate ones run.
+        /// FixedUpdate, Update, then TransientUpdate methods.
         /// </summary>
         public void Update()
         {
-            if (!Define.Pause)
-            {
-                Run(CustomMethodType.FixedUpdate);
-                Run(CustomMethodType.Update);
-            }
+            Run(CustomMethodType.FixedUpdate);
+            Run(CustomMethodType.Update);
             Run(CustomMethodType.TransientUpdate);
         }
 
         public void LateUpdate()
         {
-            if (!Define.Pause)
-            {
-                Run(CustomMethodType.LateUpdate);
-            }
+            Run(CustomMethodType.LateUpdate);
         }
 
         /// <summary>

@@ -200,21 +200,24 @@ namespace Mono
         }
 
         /// <summary>
-        /// Returns the first qualifying role in list order, not the nearest one.
+        /// Returns the nearest live rival inside the warn radius.
         /// </summary>
         private RoleComponent FindTarget()
         {
+            RoleComponent target = null;
+            float nearest = _belongsTo.GetWarnRadius();
             foreach (var item in GamePlayComponent.Instance.allRoleComponents)
             {
                 if (item != null && item.roleInfo.isAlive && !item.IsDisposed &&
                     item != _belongsTo && Vector3.Distance(item.transform.localPosition,
-                        _belongsTo.transform.localPosition) < _belongsTo.GetWarnRadius())
+                        _belongsTo.transform.localPosition) < nearest)
                 {
-                    return item;
+                    nearest = Vector3.Distance(item.transform.localPosition, _belongsTo.transform.localPosition);
+                    target = item;
                 }
             }
 
-            return null;
+            return target;
         }
 
         /// <summary>

@@ -1,0 +1,200 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Common;
+using Core;
+using FairyGUI;
+using Model;
+using Mono;
+using UnityEngine;
+using UnityEngine.Tilemaps;
+using Xunit;
+using static TestGame;
+
+/// <summary>
+/// A match from start to settlement, played through the start.
+/// </summary>
+public class MatchTests
+{
+    private static PlayerBaseData Profile => PlayerPrefsServices.sharedInstance.playerBaseData;
+
+    private static GComponent Hud => UIManager.Instance.GetComponent<GameUIComponent>().mainView;
+
+    [Fact]
+    public void StartingAMatchBuildsTheMapRolesAndHud()
+    {
+        StartMatch();
+        Assert.Equal(1, Profile.playCount);
+        Assert.Equal(Define.Number, Play.allRoleComponents.Count);
+        Assert.Equal(Define.Number - 1, Play.allRoleComponents.Count(role => role.isEnemy));
+        Assert.NotEmpty(Play.allPropComponents);
+        Assert.NotEmpty(Play.rectMapComponent.Children.Values.OfType<BrokenPropComponent>());
+        Tilemap barriers = Play.rectMapComponent.grid.transform.Find("TilemapB").GetComponent<Tilemap>();
+        Assert.True(Enumerable.Range(-100, 200).Sum(x => Enumerable.Range(-100, 200).Count(y => barriers.HasTile(new Vector3Int(x, y, 0)))) > 100);
+        Seconds(2);
+        Assert.Matches(new Regex(@"^02:5\d$"), Find(Hud, "n1").text);
+        Assert.Equal("Kill: 0", Find(Hud, "n2").text);
+        Assert.Equal("1", Find(Hud, "n5/n6").text);
+        Assert.Equal(Define.Number, UIManager.Instance.GetComponent<GameUIComponent>().Children.Values.OfType<UsernameUIComponent>().Count());
+        Assert.True(Vector2.Distance(Camera.main.transform.position, Player.transform.position) < 3);
+    }
+
+    private static void Drag(Vector2 delta)
+    {
+        Input.mousePosition = new Vector3(540, 700, 0);
+        Input.SetKey(KeyCode.Mouse0, true);
+        Frames(1);
+        Input.mousePosition += (Vector3)delta;
+        Frames(1);
+        Input.SetKey(KeyCode.Mouse0, false);
+        Frames(1);
+    }
+
+    private static Vector3Int FreeCellLeftOfBarrier(RectMapComponent map, int free)
+    {
+        for (int y = -60; y < 60; y++)
+        {
+            for (int x = -60; x < 60; x++)
+            {
+                Vector3Int cell = new Vector3Int(x, y, 0);
+                if (map.IsBarrier(cell) && Enumerable.Range(1, free).All(i => !map.IsBarrier(cell + new Vector3Int(-i, 0, 0)) && !map.IsBarrier(cell + new Vector3Int(-i, 1, 0))))
+                {
+                    return cell;
+                }
+            }
+        }
+        throw new System.Exception("no barrier with free cells before it");
+    }
+
+    [Fact]
+    public void ADragSteersAlongTheGridWithRoundedCornersAndStopsBeforeABarrier()
+    {
+        StartMatch();
+        RectMapComponent map = Play.rectMapComponent;
+        Vector3Int barrier = FreeCellLeftOfBarrier(map, 8);
+        Player.transform.localPosition = map.CellToWorld(barrier + new Vector3Int(-7, 0, 0)) + map.offset;
+        Frames(1);
+        Drag(new Vector2(80, 0));
+        Seconds(3);
+        Assert.Equal(barrier + new Vector3Int(-1, 0, 0), map.WorldToCell(Player.transform.position));
+
+        Drag(new Vector2(0, 80));
+        Seconds(0.1f);
+        Drag(new Vector2(-80, 0));
+        var path = Enumerable.Range(0, 40).Select(i => { Frames(1); return Player.transform.position; }).ToList();
+        Assert.Contains(Enumerable.Range(1, path.Count - 1), i => path[i].x < path[i - 1].x - 0.01f && path[i].y > path[i - 1].y + 0.01f);
+        Assert.True(path[^1].x < path[^2].x && Mathf.Abs(path[^1].y - path[^2].y) < 0.01f);
+    }
+
+    private static float Trail(RoleComponent role) => role.trailComponent.trailRenderer.time;
+
+    /// <summary>
+    /// Holds every bot still (its tree stops) and finds a cell with free cells around it, away from
+    /// the roles.
+    /// </summary>
+    private static Vector3Int HoldBotsAndFindOpenCell(int radius)
+    {
+        foreach (RoleComponent bot in Play.allRoleComponents.Where(role => role.isEnemy))
+        {
+            bot.behaviorTree.enabled = false;
+        }
+        RectMapComponent map = Play.rectMapComponent;
+        for (int x = -60; x < 60; x++)
+        {
+            Vector3Int cell = new Vector3Int(x, x / 3, 0);
+            if (Enumerable.Range(-radius, 2 * radius + 1).All(dx => Enumerable.Range(-radius, 2 * radius + 1).All(dy => !map.IsBarrier(cell + new Vector3Int(dx, dy, 0))))
+                && Play.allRoleComponents.All(role => Vector3.Distance(role.transform.position, map.CellToWorld(cell)) > 10))
+            {
+                return cell;
+            }
+        }
+        throw new System.Exception("no open cell");
+    }
+
+    private static void PlaceAt(RoleComponent role, Vector3Int cell)
+    {
+        role.transform.localPosition = Play.rectMapComponent.CellToWorld(cell) + Play.rectMapComponent.offset;
+    }
+
+    [Fact]
+    public void CursesShootTheNearestRivalAndAKillPaysTheKiller()
+    {
+        StartMatch();
+        Vector3Int open = HoldBotsAndFindOpenCell(4);
+        RoleComponent near = Play.allRoleComponents.First(role => role.isEnemy);
+        RoleComponent far = Play.allRoleComponents.Last(role => role.isEnemy);
+        PlaceAt(Player, open);
+        PlaceAt(near, open + new Vector3Int(2, 0, 0));
+        PlaceAt(far, open + new Vector3Int(0, 3, 0));
+        near.ReduceHP(Trail(near) - 1);
+        float nearTrail = Trail(near), farTrail = Trail(far), gained = 0;
+        for (int i = 0; i < 1200 && near.roleInfo.isAlive; i++)
+        {
+            float before = Trail(Player);
+            Frames(1);
+            gained = Mathf.Max(gained, Trail(Player) - before);
+            nearTrail = near.roleInfo.isAlive ? Trail(near) : nearTrail;
+        }
+        Assert.False(near.roleInfo.isAlive);
+        Assert.True(nearTrail < 1);
+        Assert.Equal(farTrail, Trail(far));
+        Assert.Equal(1, Player.roleInfo.killCount);
+        // A shot may land on the killer in the frame of the kill.
+        Assert.InRange(gained, ConfigComponent.Instance.constantConfig.killAddTime - ConfigComponent.Instance.constantConfig.baseAttack - 0.001f, ConfigComponent.Instance.constantConfig.killAddTime + 0.001f);
+        Assert.Contains(Play.allPropComponents, prop => prop.itemConfig.ID == 1005 && Play.rectMapComponent.WorldToCell(prop.transform.position) == open + new Vector3Int(2, 0, 0));
+        Seconds(1.5f);
+        Assert.Equal("Kill: 1", Find(Hud, "n2").text);
+        Assert.Contains(Player.roleInfo.name, Find(Hud, "n11/n1").text);
+        KillTipsComponent tip = UIManager.Instance.GetComponent<GameUIComponent>().Children.Values.OfType<KillTipsComponent>().Single();
+        Assert.Equal((LanguageHelper.GetLanguage(1201), near.roleInfo.name), (Find(tip.mainView, "n1").text, Find(tip.mainView, "n3").text));
+    }
+
+    private static PropComponent Drop(int itemId, Vector3 position)
+    {
+        return ComponentHelper.Fetch<PropComponent, int, Vector3>(itemId, position, Game.Instance.root, Define.root).GetResult();
+    }
+
+    private static T Field<T>(object owner, string name)
+    {
+        return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+    }
+
+    [Fact]
+    public void EatingPropsGrowsTheTrailAndLevelUpsDrawBuffsThatChangeTheDrone()
+    {
+        StartMatch();
+        PlaceAt(Player, HoldBotsAndFindOpenCell(3));
+        Frames(1);
+        float trail = Trail(Player);
+        Drop(1001, Player.transform.position);
+        Frames(2);
+        Assert.Equal(trail + 1, Trail(Player), 3);
+        Drop(1002, Player.transform.position);
+        Frames(2);
+        Assert.Equal(trail + 3, Trail(Player), 3);
+        Drop(1004, Player.transform.position);
+        Frames(2);
+        Assert.Equal(2, Player.roleInfo.level);
+        Assert.Equal("2", Find(Hud, "n5/n6").text);
+        int buff = Enumerable.Range(2001, 4).Single(id => Player.TempBagComponent.GetItem(id).count == 1);
+        Frames(30);
+        Assert.Equal(1, Find(Hud, "n6").asCom.numChildren);
+        GComponent tips = UIManager.Instance.GetComponent<TipsComponent>().mainView;
+        Assert.Contains(Enumerable.Range(0, tips.numChildren), i => tips.GetChildAt(i).text == LanguageHelper.GetLanguage(1023 + buff - 2001));
+
+        // Level-ups go on drawing until every buff is at its maximum count.
+        for (int i = 0; i < 3000 && Enumerable.Range(2001, 4).Any(id => Player.TempBagComponent.GetItem(id).count < ConfigComponent.Instance.Get<BuffConfig>(id).maxCount); i++)
+        {
+            Player.Eat(Drop(1004, Player.transform.position + Vector3.up * 50));
+        }
+        Frames(2);
+        int Count(int id) => Player.TempBagComponent.GetItem(id).count;
+        float Value(int id) => ConfigComponent.Instance.Get<BuffConfig>(id).value;
+        ConstantConfig constant = ConfigComponent.Instance.constantConfig;
+        Assert.All(Enumerable.Range(2001, 4), id => Assert.Equal(ConfigComponent.Instance.Get<BuffConfig>(id).maxCount, Count(id)));
+        Assert.Equal(constant.baseAttack * Count(2001) * Value(2001) / 100, Player.roleInfo.attackAdd, 3);
+        Assert.Equal(constant.warnRadius * (1 + Count(2003) * Value(2003) / 100), Player.GetWarnRadius(), 3);
+        Assert.Equal(Count(2002) + 1, Field<int>(Player.curseComponent, "_bulletCount"));
+        Assert.Equal(constant.shootCD * Mathf.Pow(1 - Value(2004) / 100, Count(2004)), Field<float>(Player.curseComponent, "_CD"), 3);
+        Assert.Equal(4, Find(Hud, "n6").asCom.numChildren);
+    }
+}
