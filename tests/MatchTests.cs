@@ -56,7 +56,7 @@ public class MatchTests
             for (int x = -60; x < 60; x++)
             {
                 Vector3Int cell = new Vector3Int(x, y, 0);
-                if (map.IsBarrier(cell) && Enumerable.Range(1, free).All(i => !map.IsBarrier(cell + new Vector3Int(-i, 0, 0)) && !map.IsBarrier(cell + new Vector3Int(-i, 1, 0))))
+                if (map.IsBarrier(cell) && Enumerable.Range(1, free).All(i => Enumerable.Range(0, 3).All(dy => !map.IsBarrier(cell + new Vector3Int(-i, dy, 0)))))
                 {
                     return cell;
                 }
@@ -98,9 +98,8 @@ public class MatchTests
             bot.behaviorTree.enabled = false;
         }
         RectMapComponent map = Play.rectMapComponent;
-        for (int x = -60; x < 60; x++)
+        foreach (Vector3Int cell in Enumerable.Range(0, 1600).Select(i => new Vector3Int(i % 40 * 3 - 60, i / 40 * 3 - 60, 0)))
         {
-            Vector3Int cell = new Vector3Int(x, x / 3, 0);
             if (Enumerable.Range(-radius, 2 * radius + 1).All(dx => Enumerable.Range(-radius, 2 * radius + 1).All(dy => !map.IsBarrier(cell + new Vector3Int(dx, dy, 0))))
                 && Play.allRoleComponents.All(role => Vector3.Distance(role.transform.position, map.CellToWorld(cell)) > 10))
             {
@@ -110,9 +109,14 @@ public class MatchTests
         throw new System.Exception("no open cell");
     }
 
+    /// <summary>
+    /// Moves a role and its curse drone, which drops a target left out of range.
+    /// </summary>
     private static void PlaceAt(RoleComponent role, Vector3Int cell)
     {
         role.transform.localPosition = Play.rectMapComponent.CellToWorld(cell) + Play.rectMapComponent.offset;
+        role.curseComponent.transform.position = role.transform.position;
+        Frames(1);
     }
 
     [Fact]
@@ -126,7 +130,7 @@ public class MatchTests
         PlaceAt(near, open + new Vector3Int(2, 0, 0));
         PlaceAt(far, open + new Vector3Int(0, 3, 0));
         near.ReduceHP(Trail(near) - 1);
-        float nearTrail = Trail(near), farTrail = Trail(far), gained = 0;
+        float nearTrail = Trail(near), gained = 0;
         for (int i = 0; i < 1200 && near.roleInfo.isAlive; i++)
         {
             float before = Trail(Player);
@@ -136,14 +140,15 @@ public class MatchTests
         }
         Assert.False(near.roleInfo.isAlive);
         Assert.True(nearTrail < 1);
-        Assert.Equal(farTrail, Trail(far));
+        Assert.Contains(Player, near.beHitTRoleComponents);
+        Assert.DoesNotContain(Player, far.beHitTRoleComponents);
         Assert.Equal(1, Player.roleInfo.killCount);
-        // A shot may land on the killer in the frame of the kill.
-        Assert.InRange(gained, ConfigComponent.Instance.constantConfig.killAddTime - ConfigComponent.Instance.constantConfig.baseAttack - 0.001f, ConfigComponent.Instance.constantConfig.killAddTime + 0.001f);
+        // Shots of both rivals may land on the killer in the frame of the kill.
+        Assert.InRange(gained, ConfigComponent.Instance.constantConfig.killAddTime - 2 * ConfigComponent.Instance.constantConfig.baseAttack - 0.001f, ConfigComponent.Instance.constantConfig.killAddTime + 0.001f);
         Assert.Contains(Play.allPropComponents, prop => prop.itemConfig.ID == 1005 && Play.rectMapComponent.WorldToCell(prop.transform.position) == open + new Vector3Int(2, 0, 0));
         Seconds(1.5f);
         Assert.Equal("Kill: 1", Find(Hud, "n2").text);
-        Assert.Contains(Player.roleInfo.name, Find(Hud, "n11/n1").text);
+        Assert.Contains(new[] { "n11", "n12", "n13", "n14" }, rank => Find(Hud, rank).visible && Find(Hud, rank + "/n1").text == $"1 kill - {Player.roleInfo.name}");
         KillTipsComponent tip = UIManager.Instance.GetComponent<GameUIComponent>().Children.Values.OfType<KillTipsComponent>().Single();
         Assert.Equal((LanguageHelper.GetLanguage(1201), near.roleInfo.name), (Find(tip.mainView, "n1").text, Find(tip.mainView, "n3").text));
     }

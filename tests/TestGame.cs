@@ -18,6 +18,9 @@ public static class TestGame
 {
     public static void Clean(string dataPath = null, SystemLanguage language = SystemLanguage.English)
     {
+        // The main loop's context is made current first, as on Unity's main thread: the test
+        // runner waits for every async void method begun under its own context.
+        typeof(EngineLoop).GetMethod("Install", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
         Game.Instance.Dispose();
         EngineLoop.Reset();
         // A new process starts with fresh singletons; the saved data stays in the folder.
