@@ -155,7 +155,9 @@ public class MatchTests
 
     private static PropComponent Drop(int itemId, Vector3 position)
     {
-        return ComponentHelper.Fetch<PropComponent, int, Vector3>(itemId, position, Game.Instance.root, Define.root).GetResult();
+        PropComponent prop = ComponentHelper.Fetch<PropComponent, int, Vector3>(itemId, position, Game.Instance.root, Define.root).GetResult();
+        Play.allPropComponents.Add(prop);
+        return prop;
     }
 
     private static T Field<T>(object owner, string name)
@@ -201,5 +203,32 @@ public class MatchTests
         Assert.Equal(Count(2002) + 1, Field<int>(Player.curseComponent, "_bulletCount"));
         Assert.Equal(constant.shootCD * Mathf.Pow(1 - Value(2004) / 100, Count(2004)), Field<float>(Player.curseComponent, "_CD"), 3);
         Assert.Equal(4, Find(Hud, "n6").asCom.numChildren);
+    }
+
+    [Fact]
+    public void BotsRunTheirTreeToPatrolSeekPropsAndChaseRivals()
+    {
+        StartMatch();
+        var bots = Play.allRoleComponents.Where(role => role.isEnemy).ToList();
+        Assert.All(bots, bot => Assert.NotNull(bot.behaviorTree.ExternalBehavior));
+        RectMapComponent map = Play.rectMapComponent;
+        var before = bots.Select(bot => bot.transform.position).ToList();
+        Vector3Int cell = map.WorldToCell(bots[0].transform.position);
+        Vector3Int free = Enumerable.Range(0, 49).Select(i => cell + new Vector3Int(i % 7 - 3, i / 7 - 3, 0)).OrderBy(c => Vector3.Distance(c, cell)).First(c => c != cell && !map.IsBarrier(c));
+        PropComponent prop = Drop(1003, map.CellToWorld(free) + map.offset);
+        RunUntil(() => bots[0].currentPropTarget == prop || prop.IsDisposed, 300);
+        PlaceAt(Player, map.WorldToCell(bots[1].transform.position));
+        RunUntil(() => bots[1].currentRoleTarget != null, 300);
+        for (int second = 0; second < 20; second++)
+        {
+            Seconds(1);
+            Assert.All(bots.Where(bot => !bot.IsDisposed && bot.roleInfo.isAlive), bot =>
+            {
+                Vector3Int at = map.WorldToCell(bot.transform.position);
+                Assert.False(map.grid.transform.Find("TilemapB").GetComponent<Tilemap>().HasTile(at), bot.roleInfo.name + " in a barrier");
+                Assert.True(Mathf.Max(Mathf.Abs(at.x), Mathf.Abs(at.y)) <= RectMapComponent.length, bot.roleInfo.name + " " + at + " " + map.currentLength + " dir " + bot.currentInputDir);
+            });
+        }
+        Assert.True(bots.Count(bot => bot.IsDisposed || bot.transform.position != before[bots.IndexOf(bot)]) > bots.Count / 2);
     }
 }
