@@ -231,4 +231,219 @@ public class MatchTests
         }
         Assert.True(bots.Count(bot => bot.IsDisposed || bot.transform.position != before[bots.IndexOf(bot)]) > bots.Count / 2);
     }
+
+    [Fact]
+    public void TheZoneTurnsToSandThatHurtsAndTimeOutRanksByKills()
+    {
+        StartMatch();
+        RectMapComponent map = Play.rectMapComponent;
+        Seconds(2.1f);
+        Assert.Equal(RectMapComponent.length - 1, map.currentLength);
+        Assert.All(Enumerable.Range(-RectMapComponent.length, 2 * RectMapComponent.length + 1), i =>
+            Assert.True(map.IsShrinkageTile(new Vector3Int(i, RectMapComponent.length, 0)) && map.IsShrinkageTile(new Vector3Int(-RectMapComponent.length, i, 0))));
+        Assert.False(map.IsShrinkageTile(new Vector3Int(0, RectMapComponent.length - 1, 0)));
+
+        Player.ReduceHP(Trail(Player) - 0.25f);
+        PlaceAt(Player, new Vector3Int(RectMapComponent.length, 0, 0));
+        Seconds(1.2f);
+        Assert.Equal(0.15f, Trail(Player), 3);
+        Seconds(2);
+        Assert.False(Player.roleInfo.isAlive);
+
+        RunUntil(() => map.currentGameTime <= 1, 200 * 60);
+        int left = Play.allRoleComponents.Count;
+        RunUntil(() => Play.allRoleComponents.Count == 0, 5 * 60);
+        var ranked = Play.roleInfos.Skip(Play.roleInfos.Count - left).ToList();
+        Assert.Equal(ranked.OrderBy(info => info.killCount).Select(info => info.killCount), ranked.Select(info => info.killCount));
+        Assert.Equal(Enumerable.Range(1, left).Reverse(), ranked.Select(info => info.rank));
+    }
+
+    /// <summary>
+    /// A rival next to the player shoots it down.
+    /// </summary>
+    private static RoleComponent KillPlayerByARival()
+    {
+        Vector3Int open = HoldBotsAndFindOpenCell(3);
+        RoleComponent rival = Play.allRoleComponents.First(role => role.isEnemy && role.roleInfo.isAlive);
+        PlaceAt(Player, open);
+        PlaceAt(rival, open + new Vector3Int(2, 0, 0));
+        Player.ReduceHP(Trail(Player) - 0.2f);
+        RunUntil(() => !Player.roleInfo.isAlive, 600);
+        return rival;
+    }
+
+    private static SettlementComponent Settlement => UIManager.Instance.GetComponent<SettlementComponent>();
+
+    [Fact]
+    public void AFirstDeathOffersARevivalThatMarksTheAdAndItsCountdownEndsTheMatch()
+    {
+        StartMatch();
+        KillPlayerByARival();
+        RunUntil(() => UIManager.Instance.GetComponent<BeKilledComponent>()?.isShow == true, 120);
+        GComponent dialog = UIManager.Instance.GetComponent<BeKilledComponent>().mainView;
+        Assert.Equal(LanguageHelper.GetLanguage(1021) + 5, Find(dialog, "n13/n5").text);
+        Seconds(1.05f);
+        Assert.Equal(LanguageHelper.GetLanguage(1021) + 4, Find(dialog, "n13/n5").text);
+        Click(dialog, "n13");
+        Assert.True(Player.roleInfo.isAlive && Player.roleInfo.ADMark);
+        Frames(30);
+        Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());
+
+        // Marked, the next death ends the match, and the settlement plays the ad.
+        var log = new System.Collections.Generic.List<string>();
+        Application.LogCallback listen = (text, stack, type) => log.Add(text);
+        Application.logMessageReceived += listen;
+        KillPlayerByARival();
+        RunUntil(() => Settlement?.isShow == true, 300);
+        Application.logMessageReceived -= listen;
+        Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());
+        Assert.Contains(log, line => line.Contains("onReward"));
+
+        StartMatch();
+        KillPlayerByARival();
+        RunUntil(() => UIManager.Instance.GetComponent<BeKilledComponent>()?.isShow == true, 120);
+        Seconds(5.2f);
+        Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());
+        RunUntil(() => Settlement?.isShow == true, 300);
+        Assert.False(Player.roleInfo.isAlive);
+    }
+
+    [Fact]
+    public void InBigFightThePlayerRespawnsAfterASecond()
+    {
+        Start();
+        Click(Menu, "n66");
+        Click(Menu, "b1");
+        RunUntil(() => !Define.AIModel && !Play.inLocking && UIManager.Instance.GetComponent<MainUIComponent>() == null, 600);
+        KillPlayerByARival();
+        Vector3 deathPlace = Player.transform.position;
+        Seconds(0.9f);
+        Assert.False(Player.roleInfo.isAlive);
+        Seconds(0.2f);
+        Assert.True(Player.roleInfo.isAlive);
+        Assert.NotEqual(deathPlace, Player.transform.position);
+        GComponent tips = UIManager.Instance.GetComponent<TipsComponent>().mainView;
+        Assert.Contains(Enumerable.Range(0, tips.numChildren), i => tips.GetChildAt(i).text == LanguageHelper.GetLanguage(1202));
+        Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());
+
+        // The zone shrinks a ring a second and stops at 50.
+        RunUntil(() => Play.rectMapComponent.currentLength == 50, 52 * 60);
+        Seconds(3);
+        Assert.Equal(50, Play.rectMapComponent.currentLength);
+    }
+
+    [Fact]
+    public void TheSettlementRanksTheMatchGrantsTasksAndRestartsOrReturns()
+    {
+        StartMatch();
+        RunUntil(() => Find(Hud, "n1").text == "02:58");
+        foreach (RoleComponent bot in Play.allRoleComponents.Where(role => role.isEnemy).ToList())
+        {
+            bot.Die(null);
+            Frames(2);
+        }
+        RunUntil(() => Settlement?.isShow == true, 600);
+        GComponent view = Settlement.mainView;
+        Assert.Equal((1, LanguageHelper.GetLanguage(1017)), (Player.roleInfo.rank, Find(view, "n16").text));
+        Assert.Equal(UIPackage.GetItemURL("Main", "Label_Ribbon00_Color_Red"), Find(view, "n21").asLoader.url);
+        GComponent rows = Find(view, "n17").asCom;
+        Assert.Equal(Enumerable.Range(0, Define.Number).Select(i => Play.roleInfos[Define.Number - 1 - i].name), Enumerable.Range(0, Define.Number).Select(i => Find(rows.GetChildAt(i).asCom, "n3").text));
+        Assert.Equal(1, Profile.model1winCount);
+        Assert.Equal((1, 1), (BagComponent.Instance.GetItem(1102).count, BagComponent.Instance.GetItem(1103).count));
+        Assert.Equal(LanguageHelper.GetLanguage(1015) + 5, Find(view, "n14/n5").text);
+        Seconds(5.1f);
+        Assert.Equal(LanguageHelper.GetLanguage(1015), Find(view, "n14/n5").text);
+
+        Click(view, "n14");
+        RunUntil(() => Settlement == null && !Play.inLocking, 600);
+        Assert.Equal((Define.Number, 0), (Play.allRoleComponents.Count, Player.roleInfo.killCount));
+        Player.roleInfo.killCount = 5;
+        foreach (RoleComponent bot in Play.allRoleComponents.Where(role => role.isEnemy).ToList())
+        {
+            bot.Die(null);
+            Frames(2);
+        }
+        RunUntil(() => Settlement?.isShow == true, 600);
+        Click(Settlement.mainView, "n22");
+        RunUntil(() => Settlement == null && Define.AIModel && UIManager.Instance.GetComponent<MainUIComponent>()?.isShow == true, 600);
+        Assert.Equal((5, 2), (Profile.killCount, Profile.model1winCount));
+        Assert.Equal(1, BagComponent.Instance.GetItem(1203).count);
+        Assert.Null(UIManager.Instance.GetComponent<GameUIComponent>());
+        RunUntil(() => Play.allRoleComponents.Count == Define.Number && !Play.inLocking, 600);
+    }
+
+    private static GameObject Playing(string effect) => Define.effect.GetComponentsInChildren<ParticleSystem>()
+        .FirstOrDefault(particle => particle.gameObject.name.StartsWith(effect) && particle.isPlaying)?.gameObject;
+
+    [Fact]
+    public void EffectsPlayAndAreRecycledBulletsSoundOnlyWithSoundOnAndTipsFloatUp()
+    {
+        StartMatch();
+        Vector3Int open = HoldBotsAndFindOpenCell(3);
+        RoleComponent rival = Play.allRoleComponents.First(role => role.isEnemy);
+        PlaceAt(Player, open);
+        PlaceAt(rival, open + new Vector3Int(2, 0, 0));
+        Player.AddHP(10);
+        bool Sounding() => Define.effect.GetComponentsInChildren<AudioSource>().Any(source => source.isPlaying);
+        Profile.audio = false;
+        bool heard = false;
+        for (int i = 0; i < 120; i++)
+        {
+            Frames(1);
+            heard |= Sounding();
+        }
+        Assert.False(heard);
+        Profile.audio = true;
+        RunUntil(Sounding, 120);
+
+        RunUntil(() => Playing("Blood") != null, 300);
+        GameObject blood = Playing("Blood");
+        RunUntil(() => !blood.activeSelf, 60);
+        var made = Define.effect.GetComponentsInChildren<ParticleSystem>(true).Select(particle => particle.gameObject).ToList();
+        RunUntil(() => Playing("Blood") != null, 300);
+        Assert.Contains(Playing("Blood"), made);
+
+        rival.ReduceHP(Trail(rival) - 0.1f);
+        RunUntil(() => Playing("Death") != null, 300);
+        GameObject death = Playing("Death");
+        Seconds(1.1f);
+        Assert.False(death.activeSelf);
+
+        UIManager.Instance.ShowTips("first");
+        Frames(1);
+        GComponent tips = UIManager.Instance.GetComponent<TipsComponent>().mainView;
+        GObject tip = Enumerable.Range(0, tips.numChildren).Select(tips.GetChildAt).Single(field => field.text == "first");
+        float start = tip.y;
+        Seconds(0.5f);
+        Assert.True(tip.y < start - 50);
+        Seconds(1.2f);
+        UIManager.Instance.ShowTips("second");
+        Frames(1);
+        Assert.Equal("second", tip.text);
+    }
+
+    [Fact]
+    public void ShotBreakableBarriersShrinkThenBreak()
+    {
+        StartMatch();
+        HoldBotsAndFindOpenCell(0);
+        RectMapComponent map = Play.rectMapComponent;
+        Vector3Int Side(Vector3Int cell, int dx) => cell + new Vector3Int(dx, 0, 0);
+        BrokenPropComponent box = map.Children.Values.OfType<BrokenPropComponent>().First(prop =>
+        {
+            Vector3Int cell = map.WorldToCell(prop.transform.position);
+            return prop.transform.localScale.x > 2.9f && !map.IsBarrier(Side(cell, -2)) && !map.IsBarrier(Side(cell, 2))
+                && Play.allRoleComponents.All(role => Vector3.Distance(role.transform.position, prop.transform.position) > 10);
+        });
+        Vector3Int center = map.WorldToCell(box.transform.position);
+        Player.TempBagComponent.AddItem(2003, 3);
+        Player.SetWarnRadius();
+        PlaceAt(Player, Side(center, -2));
+        PlaceAt(Play.allRoleComponents.First(role => role.isEnemy), Side(center, 2));
+        RunUntil(() => box.transform.localScale.x < 2.9f, 300);
+        Assert.False(box.IsDisposed);
+        Assert.NotNull(Playing("Hit"));
+        RunUntil(() => box.IsDisposed, 60 * 60);
+        Assert.False(map.IsBarrier(center));
+    }
 }
