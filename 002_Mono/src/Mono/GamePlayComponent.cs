@@ -205,7 +205,7 @@ namespace Mono
             if (_allRoleComponents.Count > 0)
             {
                 RoleComponent temp =
-                    _allRoleComponents[RandomHelper.RandomInt(0, _allRoleComponents.Count - 1)];
+                    _allRoleComponents[RandomHelper.RandomInt(0, _allRoleComponents.Count)];
                 CameraComponent.Instance.SetFOV(ConfigComponent.Instance.constantConfig.FOV);
                 CameraComponent.Instance.LookFront(temp.transform, originAIOffset);
                 long randomPlayTime = RandomHelper.RandomInt(10000, 20000);

@@ -164,7 +164,7 @@ namespace Mono
             else
             {
                 // 电脑
-                _roleInfo = new RoleInfo(true, LanguageHelper.GetLanguage(RandomHelper.RandomInt(1028, 1062)),
+                _roleInfo = new RoleInfo(true, LanguageHelper.GetLanguage(RandomHelper.RandomInt(1028, 1063)),
                     ConfigComponent.Instance.constantConfig.maxTrailTime, ConfigComponent.Instance.constantConfig.levelExpLookup[0]);
             }
 
