@@ -29,24 +29,9 @@ namespace Core
             }
         }
 
-        public static async CTask WaitAll<T>(List<CTask<T>> tasks)
+        public static CTask WaitAll<T>(List<CTask<T>> tasks)
         {
-            Exception first = null;
-            for (int i = 0; i < tasks.Count; i++)
-            {
-                try
-                {
-                    await tasks[i];
-                }
-                catch (Exception e)
-                {
-                    first ??= e;
-                }
-            }
-            if (first != null)
-            {
-                ExceptionDispatchInfo.Capture(first).Throw();
-            }
+            return WaitAll(tasks.ConvertAll(task => (CTask)task));
         }
     }
 }
