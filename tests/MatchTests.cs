@@ -15,8 +15,6 @@ using static TestGame;
 /// </summary>
 public class MatchTests
 {
-    private static PlayerBaseData Profile => PlayerPrefsServices.sharedInstance.playerBaseData;
-
     private static GComponent Hud => UIManager.Instance.GetComponent<GameUIComponent>().mainView;
 
     [Fact]

@@ -13,8 +13,6 @@ using static TestGame;
 /// </summary>
 public class MenuTests
 {
-    private static PlayerBaseData Profile => PlayerPrefsServices.sharedInstance.playerBaseData;
-
     [Fact]
     public void BootMakesTheProfileAndShowsTheMenuOverAMovingBackdropMatch()
     {

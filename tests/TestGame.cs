@@ -49,6 +49,8 @@ public static class TestGame
 
     public static GComponent Menu => UIManager.Instance.GetComponent<MainUIComponent>().mainView;
 
+    public static PlayerBaseData Profile => PlayerPrefsServices.sharedInstance.playerBaseData;
+
     public static GamePlayComponent Play => GamePlayComponent.Instance;
 
     public static RoleComponent Player => GamePlayComponent.Instance.roleComponent;
