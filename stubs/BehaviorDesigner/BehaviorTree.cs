@@ -64,7 +64,6 @@ namespace BehaviorDesigner.Runtime
                 foreach (ExternalBehavior.VariableData data in value.variables)
                 {
                     var variable = (SharedVariable)Activator.CreateInstance(ResolveType(data.type));
-                    variable.Name = data.name;
                     _variables[data.name] = variable;
                 }
                 if (value.root != null) _root = Build(value.root);
@@ -76,7 +75,6 @@ namespace BehaviorDesigner.Runtime
         // Replaces the variable: every task field bound to this name now refers to the given object.
         public void SetVariable(string name, SharedVariable item)
         {
-            item.Name = name;
             _variables[name] = item;
             foreach ((Task task, FieldInfo field, string bound) in _bindings)
             {

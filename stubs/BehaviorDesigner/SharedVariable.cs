@@ -3,9 +3,7 @@ namespace BehaviorDesigner.Runtime
 {
     public abstract class SharedVariable
     {
-        public string Name { get; set; }
         public abstract object GetValue();
-        public abstract void SetValue(object value);
     }
 
     public abstract class SharedVariable<T> : SharedVariable
@@ -19,7 +17,6 @@ namespace BehaviorDesigner.Runtime
         }
 
         public override object GetValue() => mValue;
-        public override void SetValue(object value) => mValue = (T)value;
         public override string ToString() => mValue == null ? "null" : mValue.ToString();
     }
 

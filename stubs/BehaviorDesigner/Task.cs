@@ -70,21 +70,18 @@ namespace BehaviorDesigner.Runtime.Tasks
     [AttributeUsage(AttributeTargets.Class)]
     public class TaskCategoryAttribute : Attribute
     {
-        public TaskCategoryAttribute(string category) { Category = category; }
-        public string Category { get; }
+        public TaskCategoryAttribute(string category) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class TaskDescriptionAttribute : Attribute
     {
-        public TaskDescriptionAttribute(string description) { Description = description; }
-        public string Description { get; }
+        public TaskDescriptionAttribute(string description) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {
-        public TooltipAttribute(string tooltip) { Tooltip = tooltip; }
-        public string Tooltip { get; }
+        public TooltipAttribute(string tooltip) { }
     }
 }

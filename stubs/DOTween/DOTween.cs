@@ -68,7 +68,6 @@ namespace DG.Tweening
     public static class ShortcutExtensions
     {
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) => DOTweenRunner.Add(new Tweener(target, endValue, duration));
-        public static Tweener DOScale(this Transform target, float endValue, float duration) => DOScale(target, new Vector3(endValue, endValue, endValue), duration);
     }
 
     public static class TweenSettingsExtensions

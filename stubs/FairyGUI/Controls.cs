@@ -23,13 +23,10 @@ namespace FairyGUI
     {
         public GTextInput()
         {
-            onChanged = new EventListener(this, "onChanged");
             onSubmit = new EventListener(this, "onSubmit");
         }
 
-        public EventListener onChanged { get; }
         public EventListener onSubmit { get; }
-        public string promptText { get; set; }
     }
 
     public class GLabel : GComponent

@@ -51,11 +51,6 @@ namespace FairyGUI
             return child;
         }
 
-        public void RemoveChildren()
-        {
-            while (_children.Count > 0) RemoveChildAt(_children.Count - 1);
-        }
-
         public GObject GetChild(string name) => _children.Find(c => c.name == name);
         public GObject GetChildAt(int index) => _children[index];
 

@@ -89,13 +89,6 @@ namespace FairyGUI
             height = hv;
         }
 
-        public float scaleX { get => _scaleX; set => _scaleX = value; }
-        public float scaleY { get => _scaleY; set => _scaleY = value; }
-        public Vector2 scale
-        {
-            get => new Vector2(_scaleX, _scaleY);
-            set => SetScale(value.x, value.y);
-        }
         public void SetScale(float sx, float sy)
         {
             _scaleX = sx;
@@ -106,7 +99,6 @@ namespace FairyGUI
         public void SetPivot(float px, float py, bool asAnchor = false) => pivot = new Vector2(px, py);
         public float rotation { get; set; }
         public float alpha { get; set; } = 1;
-        public bool grayed { get; set; }
         public bool touchable { get; set; } = true;
 
         public bool visible
@@ -175,13 +167,6 @@ namespace FairyGUI
                 pt = new Vector2(g._x + p.x + (pt.x - p.x) * g._scaleX, g._y + p.y + (pt.y - p.y) * g._scaleY);
             }
             return pt;
-        }
-
-        public Vector2 GlobalToLocal(Vector2 pt)
-        {
-            if (parent != null && !(parent is GRoot)) pt = parent.GlobalToLocal(pt);
-            var p = new Vector2(pivot.x * width, pivot.y * height);
-            return new Vector2(p.x + (pt.x - _x - p.x) / (_scaleX == 0 ? 1 : _scaleX), p.y + (pt.y - _y - p.y) / (_scaleY == 0 ? 1 : _scaleY));
         }
 
         public GTweener TweenFade(float endValue, float duration) =>

@@ -30,8 +30,6 @@ namespace FairyGUI
         internal bool horizontal { get; set; }
         internal float viewSize => horizontal ? width : height;
 
-        public void SetVirtual() => _virtual = true;
-
         public void SetVirtualAndLoop()
         {
             _virtual = true;

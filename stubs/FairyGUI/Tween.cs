@@ -40,7 +40,6 @@ namespace FairyGUI
             _apply = apply;
         }
 
-        internal GObject target => _target;
         private bool _completed;
 
         internal static GTweener Start(GObject target, float[] from, float[] to, float duration, Action<float[]> apply)
@@ -154,11 +153,6 @@ namespace FairyGUI
             _elapsed = 0;
             playing = true;
             StageRunner.Add(this);
-        }
-
-        public void Stop()
-        {
-            playing = false;
         }
 
         internal bool Step(float dt)

@@ -25,13 +25,6 @@ namespace FairyGUI
             }
         }
 
-        public void Show() => GRoot.inst.ShowWindow(this);
-
-        public void Hide()
-        {
-            if (isShowing) DoHideAnimation();
-        }
-
         public void HideImmediately() => GRoot.inst.HideWindowImmediately(this);
 
         public void Init()

@@ -15,11 +15,9 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         private readonly byte[] _bytes;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { _bytes = System.Text.Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { _bytes = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(_bytes);
-        public byte[] bytes => _bytes;
         public override string ToString() => text;
     }
 
@@ -27,7 +25,6 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         private static readonly Dictionary<string, AssetBundle> _loaded = new Dictionary<string, AssetBundle>();
-        private string _folder;
         private string[] _files;
         private Dictionary<string, Object> _assets = new Dictionary<string, Object>();
 
@@ -42,7 +39,6 @@ namespace UnityEngine
             }
             AssetBundle bundle = new AssetBundle
             {
-                _folder = full,
                 name = Path.GetFileName(full.TrimEnd(Path.DirectorySeparatorChar)),
                 // A name shared by several files means the first kind in this order (the main asset).
                 _files = Directory.GetFiles(full).Where(f => AssetLoader.Kind(f) != null)
@@ -77,18 +73,6 @@ namespace UnityEngine
         public Object LoadAsset(string name, Type type) => Named(name).FirstOrDefault(type.IsInstanceOfType);
         public Object[] LoadAllAssets() => _files.Select(Load).Where(a => a != null).ToArray();
         public T[] LoadAllAssets<T>() where T : Object => _files.Select(Load).OfType<T>().ToArray();
-        public Object[] LoadAllAssets(Type type) => _files.Select(Load).Where(type.IsInstanceOfType).ToArray();
-        public string[] GetAllAssetNames() => _files.Select(f => Path.GetFileName(f).ToLowerInvariant()).ToArray();
-
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            _loaded.Remove(_folder);
-            if (unloadAllLoadedObjects)
-            {
-                foreach (Object o in _assets.Values) o._destroyed = true;
-            }
-            _assets = new Dictionary<string, Object>();
-        }
     }
 
     internal static class AssetLoader

@@ -173,23 +173,18 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
-            frameCount++;
             deltaTime = dt;
             time += deltaTime;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
         }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = realtimeSinceStartup = 0;
-            frameCount = 0;
+            time = deltaTime = realtimeSinceStartup = 0;
         }
     }
 
@@ -211,9 +206,6 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) => _held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => _downThisFrame.Contains(key);
         public static bool GetKeyUp(KeyCode key) => _upThisFrame.Contains(key);
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         internal static void NextFrame()
         {

@@ -18,7 +18,6 @@ namespace UnityEngine.EventSystems
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public Vector2 screenPosition;
     }
 
     public class EventSystem
@@ -44,7 +43,7 @@ namespace UnityEngine.EventSystems
             {
                 _uiObject = new GameObject("UI", true) { layer = LayerMask.NameToLayer("UI") };
             }
-            raycastResults.Add(new RaycastResult { gameObject = _uiObject, screenPosition = eventDataPosition.position });
+            raycastResults.Add(new RaycastResult { gameObject = _uiObject });
         }
     }
 }

@@ -91,25 +91,16 @@ namespace UnityEngine
     // Colliders under one Rigidbody2D do not trigger each other.
     public class Rigidbody2D : Component
     {
-        public bool isKinematic;
     }
 
     public struct RaycastHit2D
     {
-        public Collider2D collider { get; set; }
-        public Vector2 point { get; set; }
-        public float distance { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
-        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
     public struct LayerMask
     {
         private static readonly string[] _names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public int value;
         public static int NameToLayer(string layerName) => Array.IndexOf(_names, layerName) is int i && i >= 0 && layerName != "" ? i : -1;
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
 
     public static class Physics2D

@@ -6,22 +6,15 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16
-    }
-
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
-        Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
-        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
-        Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+        Chinese = 6, Dutch = 9, English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Korean = 23, Spanish = 34,
+        ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42
     }
 
     public enum LogType
     {
-        Error, Assert, Warning, Log, Exception
+        Error, Warning = 2, Log, Exception
     }
 
     public static class Application
@@ -34,8 +27,6 @@ namespace UnityEngine
 
         // Settable by the host (not in Unity).
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
 
         // The Res/ folder of the repository: the first one found walking up from the program folder.
         public static string streamingAssetsPath
@@ -110,7 +101,6 @@ namespace UnityEngine
         private class Store
         {
             public Dictionary<string, int> ints = new Dictionary<string, int>();
-            public Dictionary<string, float> floats = new Dictionary<string, float>();
             public Dictionary<string, string> strings = new Dictionary<string, string>();
         }
 
@@ -132,19 +122,10 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) => Set(key, s => s.ints[key] = value);
-        public static void SetFloat(string key, float value) => Set(key, s => s.floats[key] = value);
         public static void SetString(string key, string value) => Set(key, s => s.strings[key] = value);
         public static int GetInt(string key, int defaultValue = 0) => Data.ints.TryGetValue(key, out int v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Data.floats.TryGetValue(key, out float v) ? v : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Data.strings.TryGetValue(key, out string v) ? v : defaultValue;
-        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-        public static void DeleteKey(string key) => Set(key, s => { });
-
-        public static void DeleteAll()
-        {
-            _store = new Store();
-            Save();
-        }
+        public static bool HasKey(string key) => Data.ints.ContainsKey(key) || Data.strings.ContainsKey(key);
 
         public static void Save()
         {
@@ -156,7 +137,6 @@ namespace UnityEngine
         {
             Store s = Data;
             s.ints.Remove(key);
-            s.floats.Remove(key);
             s.strings.Remove(key);
             set(s);
             Save();
@@ -178,8 +158,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute
     {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
+        public HeaderAttribute(string header) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -187,6 +166,5 @@ namespace UnityEngine
     {
         public string fileName { get; set; }
         public string menuName { get; set; }
-        public int order { get; set; }
     }
 }

@@ -10,20 +10,13 @@ namespace UnityEngine
     public class MaterialPropertyBlock
     {
         internal readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-        public bool isEmpty => _values.Count == 0;
-        public void Clear() => _values.Clear();
         public void SetColor(string name, Color value) => _values[name] = value;
-        public void SetFloat(string name, float value) => _values[name] = value;
-        public Color GetColor(string name) => _values.TryGetValue(name, out object v) && v is Color c ? c : default;
-        public float GetFloat(string name) => _values.TryGetValue(name, out object v) && v is float f ? f : 0f;
     }
 
     public class Renderer : Component
     {
         private readonly Dictionary<string, object> _block = new Dictionary<string, object>();
         public bool enabled = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
@@ -41,16 +34,13 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
-        public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class TrailRenderer : Renderer
     {
         public float time = 5f;
         public bool emitting = true;
-        public float startWidth = 1f, endWidth = 1f, widthMultiplier = 1f;
-        public Color startColor = Color.white, endColor = Color.white;
+        public float startWidth = 1f, endWidth = 1f;
         public void Clear() { }
     }
 
@@ -58,7 +48,6 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
 
         // The first active, enabled camera tagged MainCamera.
         public static Camera main
@@ -83,12 +72,6 @@ namespace UnityEngine
         {
             Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
             return new Vector3((l.x / (orthographicSize * aspect) * 0.5f + 0.5f) * Screen.width, (l.y / orthographicSize * 0.5f + 0.5f) * Screen.height, l.z);
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 s)
-        {
-            Vector3 l = new Vector3((s.x / Screen.width - 0.5f) * 2 * orthographicSize * aspect, (s.y / Screen.height - 0.5f) * 2 * orthographicSize, s.z);
-            return transform.position + transform.rotation * l;
         }
     }
 
@@ -126,8 +109,6 @@ namespace UnityEngine
                 _startNormalized = 0;
             }
         }
-
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
@@ -177,8 +158,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
-        public bool loop, mute, playOnAwake = true;
+        public bool loop, playOnAwake = true;
         private bool _playing, _paused;
         private float _startTime, _pausedAt;
 
@@ -213,8 +193,6 @@ namespace UnityEngine
             _paused = false;
             _startTime += Time.time - _pausedAt;
         }
-
-        public void PlayOneShot(AudioClip shot, float volumeScale = 1f) { }
     }
 
     public class ParticleSystem : Component
@@ -249,7 +227,6 @@ namespace UnityEngine
         }
 
         private float Elapsed => Time.time - _startTime;
-        public float time => !_playing ? 0 : loop ? Elapsed % Math.Max(duration, 1e-6f) : Math.Min(Elapsed, duration);
         public bool isPlaying => _playing && (loop || Elapsed < duration);
 
         public void Play(bool withChildren = true)
@@ -262,12 +239,6 @@ namespace UnityEngine
             if (withChildren) ForChildren(p => p.Play(false));
         }
 
-        public void Stop(bool withChildren = true)
-        {
-            _playing = false;
-            if (withChildren) ForChildren(p => p.Stop(false));
-        }
-
         private void ForChildren(Action<ParticleSystem> action)
         {
             foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true))
@@ -277,41 +248,8 @@ namespace UnityEngine
         }
     }
 
-    public struct Keyframe
-    {
-        public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
-    }
-
     [Serializable]
     public class AnimationCurve
     {
-        private Keyframe[] _keys = Array.Empty<Keyframe>();
-
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])_keys.Clone();
-            set => _keys = (value ?? Array.Empty<Keyframe>()).OrderBy(k => k.time).ToArray();
-        }
-
-        // Hermite between keys using their tangents; clamped outside the key range.
-        public float Evaluate(float time)
-        {
-            if (_keys.Length == 0) return 0;
-            if (time <= _keys[0].time) return _keys[0].value;
-            Keyframe last = _keys[_keys.Length - 1];
-            if (time >= last.time) return last.value;
-            int i = 0;
-            while (_keys[i + 1].time < time) i++;
-            Keyframe a = _keys[i], b = _keys[i + 1];
-            float dt = b.time - a.time;
-            if (dt <= 0) return b.value;
-            float t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
-            return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * a.outTangent * dt + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * b.inTangent * dt;
-        }
     }
 }

@@ -9,15 +9,10 @@ namespace UnityEngine
     {
         public Vector3Int position, size;
         public BoundsInt(Vector3Int position, Vector3Int size) { this.position = position; this.size = size; }
-        public int x => position.x;
-        public int y => position.y;
         public int xMin => position.x;
         public int yMin => position.y;
         public int xMax => position.x + size.x;
         public int yMax => position.y + size.y;
-        public Vector3Int min => position;
-        public Vector3Int max => position + size;
-        public bool Contains(Vector3Int p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax && p.z >= position.z && p.z < position.z + size.z;
         public override string ToString() => $"Position: {position}, Size: {size}";
     }
 
@@ -73,17 +68,16 @@ namespace UnityEngine.Tilemaps
     [Flags]
     public enum TileFlags
     {
-        None = 0, LockColor = 1, LockTransform = 2, InstantiateGameObjectRuntimeOnly = 4, LockAll = LockColor | LockTransform
+        None = 0, LockColor = 1, LockTransform = 2
     }
 
     public class TileBase : ScriptableObject { }
 
     public class Tile : TileBase
     {
-        public enum ColliderType { None, Sprite, Grid }
+        public enum ColliderType { None, Sprite }
 
         public Sprite sprite;
-        public Color color = Color.white;
         public Matrix4x4 transform = Matrix4x4.identity;
         public TileFlags flags = TileFlags.LockColor;
         public ColliderType colliderType = ColliderType.Sprite;
@@ -94,7 +88,6 @@ namespace UnityEngine.Tilemaps
         private class Cell
         {
             public TileBase tile;
-            public Color color;
             public Matrix4x4 matrix;
             public TileFlags flags;
         }
@@ -103,8 +96,6 @@ namespace UnityEngine.Tilemaps
         private bool _hasBounds;
         private Vector3Int _min, _max;
         private float _maxTileScale = 1f;
-
-        public Color color = Color.white;
 
         public Grid layoutGrid => transform.parent != null ? transform.parent.GetComponent<Grid>() : null;
         public override Vector3 cellSize
@@ -115,7 +106,6 @@ namespace UnityEngine.Tilemaps
 
         public Vector3Int origin => _min;
         public Vector3Int size => _max - _min;
-        public BoundsInt cellBounds => new BoundsInt(_min, _max - _min);
 
         internal int TileCount => _cells.Count;
 
@@ -162,7 +152,6 @@ namespace UnityEngine.Tilemaps
             _cells[position] = new Cell
             {
                 tile = tile,
-                color = t != null ? t.color : Color.white,
                 matrix = t != null ? t.transform : Matrix4x4.identity,
                 flags = t != null ? t.flags : TileFlags.None
             };
@@ -194,25 +183,9 @@ namespace UnityEngine.Tilemaps
         {
             foreach (var kv in from._cells)
             {
-                _cells[kv.Key] = new Cell { tile = kv.Value.tile, color = kv.Value.color, matrix = kv.Value.matrix, flags = kv.Value.flags };
+                _cells[kv.Key] = new Cell { tile = kv.Value.tile, matrix = kv.Value.matrix, flags = kv.Value.flags };
             }
             _filledDirty = true;
-        }
-
-        public void ClearAllTiles()
-        {
-            _cells.Clear();
-            _filledDirty = true;
-            _hasBounds = false;
-            _min = _max = Vector3Int.zero;
-            _maxTileScale = 1f;
-        }
-
-        public void CompressBounds()
-        {
-            _hasBounds = false;
-            _min = _max = Vector3Int.zero;
-            foreach (Vector3Int p in _cells.Keys) Grow(p);
         }
 
         public void SetTransformMatrix(Vector3Int position, Matrix4x4 transform)
@@ -223,20 +196,6 @@ namespace UnityEngine.Tilemaps
                 TrackScale(transform);
             }
         }
-
-        public void SetColor(Vector3Int position, Color color)
-        {
-            if (_cells.TryGetValue(position, out Cell c) && (c.flags & TileFlags.LockColor) == 0) c.color = color;
-        }
-
-        public Color GetColor(Vector3Int position) => _cells.TryGetValue(position, out Cell c) ? c.color : Color.white;
-
-        public void SetTileFlags(Vector3Int position, TileFlags flags)
-        {
-            if (_cells.TryGetValue(position, out Cell c)) c.flags = flags;
-        }
-
-        public void RefreshTile(Vector3Int position) { }
 
         // World box of a filled cell: the cell scaled by its tile matrix about the cell centre.
         internal bool CellShape(Vector3Int p, out Shape2D shape)
@@ -250,6 +209,4 @@ namespace UnityEngine.Tilemaps
             return true;
         }
     }
-
-    public class TilemapRenderer : Renderer { }
 }
