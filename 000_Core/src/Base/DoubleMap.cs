@@ -30,10 +30,5 @@ namespace Core
         {
             return _values.TryGetValue(key, out V value) ? value : default;
         }
-
-        public K GetKeyByValue(V value)
-        {
-            return _keys.TryGetValue(value, out K key) ? key : default;
-        }
     }
 }
