@@ -5,6 +5,7 @@ using Core;
 using FairyGUI;
 using Model;
 using Mono;
+using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Tilemaps;
 using Xunit;
@@ -352,9 +353,12 @@ public class MatchTests
         Seconds(5.1f);
         Assert.Equal(LanguageHelper.GetLanguage(1015), Find(view, "n14/n5").text);
 
+        // Restart books the finished match's kills and counts the new match.
+        Player.roleInfo.killCount = 1;
         Click(view, "n14");
         RunUntil(() => Settlement == null && !Play.inLocking, 600);
         Assert.Equal((Define.Number, 0), (Play.allRoleComponents.Count, Player.roleInfo.killCount));
+        Assert.Equal((1, 2), (Profile.killCount, Profile.playCount));
         Player.roleInfo.killCount = 5;
         foreach (RoleComponent bot in Play.allRoleComponents.Where(role => role.isEnemy).ToList())
         {
@@ -364,10 +368,26 @@ public class MatchTests
         RunUntil(() => Settlement?.isShow == true, 600);
         Click(Settlement.mainView, "n22");
         RunUntil(() => Settlement == null && Define.AIModel && UIManager.Instance.GetComponent<MainUIComponent>()?.isShow == true, 600);
-        Assert.Equal((5, 2), (Profile.killCount, Profile.model1winCount));
+        Assert.Equal((6, 2, 5), (Profile.killCount, Profile.model1winCount, Profile.model1SingleKillCount));
         Assert.Equal(1, BagComponent.Instance.GetItem(1203).count);
         Assert.Null(UIManager.Instance.GetComponent<GameUIComponent>());
         RunUntil(() => Play.allRoleComponents.Count == Define.Number && !Play.inLocking, 600);
+
+        // Completed tasks are still completed after a restart of the program.
+        Start(Application.persistentDataPath);
+        Assert.Equal(new[] { 1, 3, 4 }, JsonConvert.DeserializeObject<TaskConfig[]>(Profile.tasks).Where(task => task.isCompleted).Select(task => task.ID));
+
+        // Return books a BigFight match under BigFight.
+        Click(Menu, "n66");
+        Click(Menu, "b1");
+        RunUntil(() => !Define.AIModel && !Play.inLocking && UIManager.Instance.GetComponent<MainUIComponent>() == null, 600);
+        Player.roleInfo.killCount = 10;
+        Play.TimeOut();
+        RunUntil(() => Settlement?.isShow == true, 600);
+        Click(Settlement.mainView, "n22");
+        RunUntil(() => Settlement == null && Define.AIModel, 600);
+        Assert.Equal((10, 5), (Profile.model2SingleKillCount, Profile.model1SingleKillCount));
+        Assert.Equal(1, BagComponent.Instance.GetItem(1104).count);
     }
 
     private static GameObject Playing(string effect) => Define.effect.GetComponentsInChildren<ParticleSystem>()

@@ -64,6 +64,7 @@ namespace Common
                     if (item.finishValue <= finishValue)
                     {
                         item.isCompleted = true;
+                        PlayerPrefsServices.sharedInstance.playerBaseData.tasks = JsonConvert.SerializeObject(_taskConfigs);
 
                         // items and itemsNum are paired by index; itemsNum must be at least as
                         // long as items.

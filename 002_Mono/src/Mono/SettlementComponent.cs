@@ -122,17 +122,14 @@ namespace Mono
 
             _markRestart = true;
             
-            // The screen closes only after StartGame completes, and the kill total is added after
-            // the close.
+            // The finished match's kills are added before StartGame replaces the player.
+            Singleton<PlayerPrefsServices>.sharedInstance.playerBaseData.killCount += GamePlayComponent.Instance.roleComponent.roleInfo.killCount;
             await GamePlayComponent.Instance.StartGame();
             
             _markRestart = false;
             
-            // Kills are added to the lifetime total after closing, so one restart adds this
-            // match's kills once.
             Close();
-            
-            Singleton<PlayerPrefsServices>.sharedInstance.playerBaseData.killCount += GamePlayComponent.Instance.roleComponent.roleInfo.killCount;
+            Singleton<PlayerPrefsServices>.sharedInstance.playerBaseData.playCount++;
         }
 
         private async void OnClickReturn()
@@ -145,7 +142,6 @@ namespace Mono
             _markReturn = true;
             
             await UIManager.Instance.LoadingAndOpen<MainUIComponent>(false);
-            GamePlayComponent.Instance.StartAIGame();
             
             _markReturn = false;
             
@@ -164,6 +160,8 @@ namespace Mono
                     GamePlayComponent.Instance.roleComponent.roleInfo.killCount;
                 TaskComponent.Instance.Finish(7,Singleton<PlayerPrefsServices>.sharedInstance.playerBaseData.model2SingleKillCount);
             }
+            // The backdrop match starts only after the finished match is booked under its own mode.
+            GamePlayComponent.Instance.StartAIGame();
             
             if (UIManager.Instance.GetComponent<GameUIComponent>() != null)
             {
