@@ -277,7 +277,14 @@ public class MatchTests
     public void AFirstDeathOffersARevivalThatMarksTheAdAndItsCountdownEndsTheMatch()
     {
         StartMatch();
-        KillPlayerByARival();
+        // Killed in a turn, the player waits for a revival.
+        Vector3Int open = HoldBotsAndFindOpenCell(3);
+        RoleComponent rival = Play.allRoleComponents.First(role => role.isEnemy);
+        PlaceAt(Player, open);
+        Drag(new Vector2(-80, 0));
+        Drag(new Vector2(0, 80));
+        Assert.True(Player.inTurn);
+        Player.Die(rival);
         RunUntil(() => UIManager.Instance.GetComponent<BeKilledComponent>()?.isShow == true, 120);
         GComponent dialog = UIManager.Instance.GetComponent<BeKilledComponent>().mainView;
         Assert.Equal(LanguageHelper.GetLanguage(1021) + 5, Find(dialog, "n13/n5").text);
@@ -287,12 +294,16 @@ public class MatchTests
         Assert.True(Player.roleInfo.isAlive && Player.roleInfo.ADMark);
         Frames(30);
         Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());
+        // Revived, the drone moves on and turns again.
+        Drag(new Vector2(80, 0));
+        Frames(20);
+        Assert.Equal(InputDirection.Right, Player.currentInputDir);
 
         // Marked, the next death ends the match, and the settlement plays the ad.
         var log = new System.Collections.Generic.List<string>();
         Application.LogCallback listen = (text, stack, type) => log.Add(text);
         Application.logMessageReceived += listen;
-        KillPlayerByARival();
+        Player.Die(rival);
         RunUntil(() => Settlement?.isShow == true, 300);
         Application.logMessageReceived -= listen;
         Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());
@@ -314,13 +325,26 @@ public class MatchTests
         Click(Menu, "n66");
         Click(Menu, "b1");
         RunUntil(() => !Define.AIModel && !Play.inLocking && UIManager.Instance.GetComponent<MainUIComponent>() == null, 600);
-        KillPlayerByARival();
+        for (int i = 0; i < 100 && Player.roleInfo.attackAdd == 0; i++)
+        {
+            Player.AddBuff();
+        }
+        Frames(2);
+        Assert.NotEqual(0, Find(Hud, "n6").asCom.numChildren);
+        // A bot waiting to respawn leaves the energy core on its cell to its killer.
+        RoleComponent bot = Play.allRoleComponents.First(role => role.isEnemy);
+        bot.Die(Player);
+        Frames(2);
+        Assert.Contains(Play.allPropComponents, prop => !prop.IsDisposed && prop.itemConfig.ID == 1005 && Vector3.Distance(prop.transform.position, bot.transform.position) < 0.5f);
+        Player.Die(Play.allRoleComponents.Last(role => role.isEnemy));
         Vector3 deathPlace = Player.transform.position;
-        Seconds(0.9f);
+        Seconds(0.85f);
         Assert.False(Player.roleInfo.isAlive);
         Seconds(0.2f);
         Assert.True(Player.roleInfo.isAlive);
         Assert.NotEqual(deathPlace, Player.transform.position);
+        // The respawn clears the buffs, their effects and their icons.
+        Assert.Equal((0f, 0), (Player.roleInfo.attackAdd, Enumerable.Range(0, Find(Hud, "n6").asCom.numChildren).Count(i => Find(Hud, "n6").asCom.GetChildAt(i).onStage)));
         GComponent tips = UIManager.Instance.GetComponent<TipsComponent>().mainView;
         Assert.Contains(Enumerable.Range(0, tips.numChildren), i => tips.GetChildAt(i).text == LanguageHelper.GetLanguage(1202));
         Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());
@@ -438,6 +462,18 @@ public class MatchTests
         UIManager.Instance.ShowTips("second");
         Frames(1);
         Assert.Equal("second", tip.text);
+
+        // Ten tips in one frame each take a field, and every field comes back for the next ten.
+        for (int round = 0; round < 2; round++)
+        {
+            Seconds(2);
+            for (int i = 0; i < 10; i++)
+            {
+                UIManager.Instance.ShowTips(round + "-" + i);
+            }
+            Frames(1);
+        }
+        Assert.All(Enumerable.Range(0, 10), i => Assert.Contains(Enumerable.Range(0, tips.numChildren), c => tips.GetChildAt(c).text == "1-" + i));
     }
 
     [Fact]

@@ -58,6 +58,7 @@ namespace Model
 			exp = 0;
 			level = 1;
 			this.levelUpExp = levelUpExp;
+			attackAdd = 0;
 		}
 
 		public void ClearOnEnd()

@@ -15,7 +15,6 @@ namespace Core
         RefreshCustomImage,
         RoleTurnEnd,
         CyclicalEdgeReward,
-        PlayerResurrection,
     }
 
     public class CustomEventArgs

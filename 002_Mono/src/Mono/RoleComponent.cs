@@ -327,7 +327,13 @@ namespace Mono
                 return;
             }
 
-            if (!_roleInfo.isAlive || _orders.Count == 0)
+            // A dead role stands still but keeps its direction and turn, so a revival moves on.
+            if (!_roleInfo.isAlive)
+            {
+                return;
+            }
+
+            if (_orders.Count == 0)
             {
                 if (_direction != Vector3.zero)
                 {
@@ -1207,7 +1213,7 @@ namespace Mono
                 }
                 else
                 {
-                    Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.PlayerResurrection, null);
+                    Core.Singleton<EventManager>.Instance.Dispatch(CustomEventType.BuffOverdue, null);
                 }
 
                 // Respawn in other modes resets experience to the first level's threshold and
@@ -1460,6 +1466,12 @@ namespace Mono
         /// <param name="propComponent"></param>
         public void Eat(PropComponent propComponent)
         {
+            // A dead role eats nothing, so the core left where it died stays for its killer.
+            if (!_roleInfo.isAlive)
+            {
+                return;
+            }
+
             switch (propComponent.itemConfig.type)
             {
                 case 1:
@@ -1540,7 +1552,10 @@ namespace Mono
             else
             {
                 LogHelper.Log("已经到达上限，本次Buff获取失败");
-                UIManager.Instance.ShowTips(LanguageHelper.GetLanguage(1027));
+                if (!isEnemy)
+                {
+                    UIManager.Instance.ShowTips(LanguageHelper.GetLanguage(1027));
+                }
             }
         }
 

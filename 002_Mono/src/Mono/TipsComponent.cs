@@ -73,9 +73,13 @@ namespace Mono
                 
                 textField.TweenMoveY(_originY-200, 1.5f).SetEase(EaseType.ExpoOut);
                 textField.TweenFade(0, 1.5f).SetEase(EaseType.ExpoIn);
-                // The expiry key is 1500 ahead of ClientFrame, matching the 1.5 s tween; two tips
-                // with the same key make Add throw.
+                // The expiry key is 1500 ahead of ClientFrame, matching the 1.5 s tween; a tip in
+                // the same frame takes the next free key.
                 long time = TimeHelper.ClientFrame()+1500;
+                while (_textDictionary.ContainsKey(time))
+                {
+                    time++;
+                }
                 _textDictionary.Add(time,textField);
             }
         }
