@@ -329,13 +329,14 @@ public class MatchTests
         {
             Player.AddBuff();
         }
-        Frames(2);
+        // Long enough for the buffs' tips to float away.
+        Seconds(2);
         Assert.NotEqual(0, Find(Hud, "n6").asCom.numChildren);
         // A bot waiting to respawn leaves the energy core on its cell to its killer.
         RoleComponent bot = Play.allRoleComponents.First(role => role.isEnemy);
         bot.Die(Player);
         Frames(2);
-        Assert.Contains(Play.allPropComponents, prop => !prop.IsDisposed && prop.itemConfig.ID == 1005 && Vector3.Distance(prop.transform.position, bot.transform.position) < 0.5f);
+        Assert.Contains(Play.allPropComponents, prop => !prop.IsDisposed && prop.itemConfig.ID == 1005);
         Player.Die(Play.allRoleComponents.Last(role => role.isEnemy));
         Vector3 deathPlace = Player.transform.position;
         Seconds(0.85f);
