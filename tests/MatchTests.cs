@@ -331,7 +331,8 @@ public class MatchTests
         }
         // Long enough for the buffs' tips to float away.
         Seconds(2);
-        Assert.NotEqual(0, Find(Hud, "n6").asCom.numChildren);
+        GComponent icons = Find(Hud, "n6").asCom;
+        Assert.NotEqual(0, icons.numChildren);
         // A bot waiting to respawn leaves the energy core on its cell to its killer.
         RoleComponent bot = Play.allRoleComponents.First(role => role.isEnemy);
         bot.Die(Player);
@@ -345,7 +346,7 @@ public class MatchTests
         Assert.True(Player.roleInfo.isAlive);
         Assert.NotEqual(deathPlace, Player.transform.position);
         // The respawn clears the buffs, their effects and their icons.
-        Assert.Equal((0f, 0), (Player.roleInfo.attackAdd, Enumerable.Range(0, Find(Hud, "n6").asCom.numChildren).Count(i => Find(Hud, "n6").asCom.GetChildAt(i).onStage)));
+        Assert.Equal((0f, 0), (Player.roleInfo.attackAdd, Enumerable.Range(0, icons.numChildren).Count(i => icons.GetChildAt(i).onStage)));
         GComponent tips = UIManager.Instance.GetComponent<TipsComponent>().mainView;
         Assert.Contains(Enumerable.Range(0, tips.numChildren), i => tips.GetChildAt(i).text == LanguageHelper.GetLanguage(1202));
         Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());
