@@ -345,8 +345,11 @@ public class MatchTests
         Seconds(0.2f);
         Assert.True(Player.roleInfo.isAlive);
         Assert.NotEqual(deathPlace, Player.transform.position);
-        // The respawn clears the buffs, their effects and their icons.
-        Assert.Equal((0f, 0), (Player.roleInfo.attackAdd, Enumerable.Range(0, icons.numChildren).Count(i => icons.GetChildAt(i).onStage)));
+        // The respawn clears the buffs, their effects and their icons; the next icon takes the first slot.
+        Assert.Equal((0f, 0), (Player.roleInfo.attackAdd, icons.numChildren));
+        Player.AddBuff();
+        Frames(1);
+        Assert.Equal((1, 0f), (icons.numChildren, icons.GetChildAt(0).y));
         GComponent tips = UIManager.Instance.GetComponent<TipsComponent>().mainView;
         Assert.Contains(Enumerable.Range(0, tips.numChildren), i => tips.GetChildAt(i).text == LanguageHelper.GetLanguage(1202));
         Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());

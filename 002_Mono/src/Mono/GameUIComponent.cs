@@ -140,6 +140,11 @@ namespace Mono
             Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.GameOver, GameOver);
             Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.BuffOverdue, (args) =>
             {
+                while (_gList.numChildren > 0)
+                {
+                    _gList.RemoveChildAt(0);
+                }
+
                 _buffRadiusUIComponent?.Dispose();
                 _buffBulletUIComponent?.Dispose();
                 _buffCdUIComponent?.Dispose();
