@@ -138,22 +138,7 @@ namespace Mono
             Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.GetBuff, AddBuff);
             Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.Kill, Kill);
             Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.GameOver, GameOver);
-            Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.BuffOverdue, (args) =>
-            {
-                while (_gList.numChildren > 0)
-                {
-                    _gList.RemoveChildAt(0);
-                }
-
-                _buffRadiusUIComponent?.Dispose();
-                _buffBulletUIComponent?.Dispose();
-                _buffCdUIComponent?.Dispose();
-                _buffPowerUIComponent?.Dispose();
-                _buffRadiusUIComponent = null;
-                _buffBulletUIComponent = null;
-                _buffCdUIComponent = null;
-                _buffPowerUIComponent = null;
-            });
+            Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.BuffOverdue, (args) => ClearBuffs());
         }
 
         /// <summary>
@@ -419,8 +404,7 @@ namespace Mono
         }
 
         /// <summary>
-        /// Disposes the name labels but leaves them in the dictionary. The buff icons are detached
-        /// from the list before they are disposed and nulled, so the next pickup creates new ones.
+        /// Disposes the name labels but leaves them in the dictionary, then clears the buff icons.
         /// </summary>
         public async void Clear()
         {
@@ -429,6 +413,15 @@ namespace Mono
                 kv.Value.Dispose();
             }
 
+            ClearBuffs();
+        }
+
+        /// <summary>
+        /// The buff icons are detached from the list before they are disposed and nulled, so the
+        /// next pickup creates new ones in the list's first slots.
+        /// </summary>
+        private void ClearBuffs()
+        {
             while (_gList.numChildren > 0)
             {
                 _gList.RemoveChildAt(0);
