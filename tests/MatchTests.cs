@@ -35,6 +35,15 @@ public class MatchTests
         Assert.Equal("1", Find(Hud, "n5/n6").text);
         Assert.Equal(Define.Number, UIManager.Instance.GetComponent<GameUIComponent>().Children.Values.OfType<UsernameUIComponent>().Count());
         Assert.True(Vector2.Distance(Camera.main.transform.position, Player.transform.position) < 3);
+
+        // A near rival off the right edge, up a slope steeper than one, is marked on that edge.
+        RoleComponent rival = Play.allRoleComponents.First(role => role.isEnemy);
+        rival.behaviorTree.enabled = false;
+        Camera camera = Camera.main;
+        rival.transform.position = new Vector3(camera.transform.position.x + 600f / 540 * camera.orthographicSize * camera.aspect, camera.transform.position.y + 900f / 960 * camera.orthographicSize, 0);
+        Frames(2);
+        var labels = Field<System.Collections.Generic.Dictionary<RoleComponent, UsernameUIComponent>>(UIManager.Instance.GetComponent<GameUIComponent>(), "_nameUIComponentDictionary");
+        Assert.Equal(Screen.width - 30, labels[rival].mainView.x);
     }
 
     private static void Drag(Vector2 delta)
@@ -202,6 +211,21 @@ public class MatchTests
         Assert.Equal(Count(2002) + 1, Field<int>(Player.curseComponent, "_bulletCount"));
         Assert.Equal(constant.shootCD * Mathf.Pow(1 - Value(2004) / 100, Count(2004)), Field<float>(Player.curseComponent, "_CD"), 3);
         Assert.Equal(4, Find(Hud, "n6").asCom.numChildren);
+
+        // Revived without a curse drone, a role that holds cooldown buffs gets a new one that
+        // counts them from the start.
+        Player.curseComponent.Dispose();
+        Frames(1);
+        Player.Resurrection(GamePlayModel.EatChicken);
+        Player.GenerateCurse();
+        Frames(1);
+        Assert.Equal(constant.shootCD * Mathf.Pow(1 - Value(2004) / 100, Count(2004)), Field<float>(Player.curseComponent, "_CD"), 3);
+
+        // Clamped at the maximum or the minimum, the trail's width follows.
+        Player.AddHP(1000);
+        Assert.Equal((Player.roleInfo.maxTrailTime, constant.maxTrialWidth), (Trail(Player), Player.trailComponent.trailRenderer.startWidth));
+        Player.ReduceHP(1000);
+        Assert.Equal((constant.minTrailTime, constant.minTrialWidth), (Trail(Player), Player.trailComponent.trailRenderer.startWidth));
     }
 
     [Fact]
@@ -353,6 +377,17 @@ public class MatchTests
         GComponent tips = UIManager.Instance.GetComponent<TipsComponent>().mainView;
         Assert.Contains(Enumerable.Range(0, tips.numChildren), i => tips.GetChildAt(i).text == LanguageHelper.GetLanguage(1202));
         Assert.Null(UIManager.Instance.GetComponent<BeKilledComponent>());
+        // Without its curse drone, the player respawns all the same.
+        var errors = new System.Collections.Generic.List<string>();
+        Application.LogCallback listen = (text, stack, type) => errors.Add(type + " " + text);
+        Application.logMessageReceived += listen;
+        Player.curseComponent.Dispose();
+        Frames(1);
+        Player.Die(Play.allRoleComponents.Last(role => role.isEnemy));
+        Seconds(1.05f);
+        Application.logMessageReceived -= listen;
+        Assert.True(Player.roleInfo.isAlive);
+        Assert.DoesNotContain(errors, line => line.StartsWith("Exception") || line.StartsWith("Error"));
 
         // The zone shrinks a ring a second and stops at 50.
         RunUntil(() => Play.rectMapComponent.currentLength == 50, 52 * 60);

@@ -103,6 +103,10 @@ public class MenuTests
         Click(skin, "n2");
         Assert.Equal(102, Profile.droneID);
         Assert.Equal(UIPackage.GetItemURL("Main", ConfigComponent.Instance.Get<DroneConfig>(102).droneName), Find(Menu, "n68/n1").asLoader.url);
+        // A viewing that is rewarded and then closed reports once, as a success.
+        var results = new System.Collections.Generic.List<bool>();
+        ATSDKComponent.Instance.ShowRewardedAD(results.Add);
+        Assert.Equal(new[] { true }, results);
 
         Click(skin, "n6");
         Frames(30);

@@ -108,7 +108,9 @@ public class PartsTests
         Input.SetKey(KeyCode.Mouse0, false);
         Touch(button.onTouchEnd, 500 + rest.x / 2, 500 + 3 * rest.y, 2);
         Assert.Equal(rest, center.xy);
-        Assert.Equal(new object[] { "begin", Vector2.zero, new Vector2(0.5f, 0), new Vector2(0.5f, 0), new Vector2(0.5f, 0), new Vector2(0, 1), "end" }, heard);
+        // A new press that does not move sends no direction.
+        Touch(button.onTouchBegin, 500, 500, 1);
+        Assert.Equal(new object[] { "begin", Vector2.zero, new Vector2(0.5f, 0), new Vector2(0.5f, 0), new Vector2(0.5f, 0), new Vector2(0, 1), "end", "begin", Vector2.zero }, heard);
     }
 
     [Fact]
@@ -119,13 +121,20 @@ public class PartsTests
         AnimatorComponent animator = Game.Instance.root.AddComponent<AnimatorComponent, GameObject>(drone);
         Animator unity = drone.GetComponent<Animator>();
         CTask hover = animator.Play("Drone/Drone", "Hover");
+        Frames(1);
         Assert.Equal(("Drone", 0.5f), (unity.runtimeAnimatorController.name, unity.GetCurrentAnimatorStateInfo(0).length));
-        Frames(27);
+        Frames(26);
         Assert.False(hover.IsCompleted);
         Frames(5);
         Assert.True(hover.IsCompleted);
 
-        CTask idle = animator.Play("Idle");
+        // Played from a continuation, before the animator switches that frame, the state that has
+        // run through does not end the new one.
+        CTask idle = null;
+        SynchronizationContext.Current.Post(_ => idle = animator.Play("Idle"), null);
+        Frames(1);
+        Assert.False(idle.IsCompleted);
+        Frames(1);
         Assert.Equal(1f, unity.GetCurrentAnimatorStateInfo(0).length);
         Frames(57);
         Assert.False(idle.IsCompleted);

@@ -87,6 +87,7 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
+        public int fullPathHash { get; internal set; }
         public float normalizedTime { get; internal set; }
         public float length { get; internal set; }
     }
@@ -94,8 +95,8 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private RuntimeAnimatorController _controller;
-        private AnimationClip _state;
-        private float _startTime, _startNormalized;
+        private AnimationClip _state, _next;
+        private float _startTime, _startNormalized, _nextNormalized, _playedAt;
         public float speed = 1f;
 
         public RuntimeAnimatorController runtimeAnimatorController
@@ -118,20 +119,29 @@ namespace UnityEngine
                 Debug.LogWarning("Animator.GotoState: State could not be found");
                 return;
             }
-            if (clip == _state && float.IsNegativeInfinity(normalizedTime)) return;
-            _state = clip;
-            _startTime = Time.time;
-            _startNormalized = float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime;
+            if (clip == (_next ?? _state) && float.IsNegativeInfinity(normalizedTime)) return;
+            // As in Unity, the state changes at the animator's next update, here the next frame.
+            _next = clip;
+            _playedAt = Time.time;
+            _nextNormalized = float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime;
         }
 
         public bool IsInTransition(int layerIndex) => false;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            if (_next != null && Time.time > _playedAt)
+            {
+                _state = _next;
+                _next = null;
+                _startTime = Time.time;
+                _startNormalized = _nextNormalized;
+            }
             if (_state == null) return new AnimatorStateInfo { length = 1f };
             float length = _state.length > 0 ? _state.length : 1f;
             return new AnimatorStateInfo
             {
+                fullPathHash = StringToHash("Base Layer." + _state.name),
                 length = length,
                 normalizedTime = _startNormalized + (Time.time - _startTime) * speed / length
             };

@@ -82,8 +82,7 @@ namespace Mono
                     break;
                 }
             }
-            // Stored before showing so the SDK events below can report to it; it stays set until
-            // the next ShowRewardedAD call.
+            // Stored before showing so the SDK events below can report to it; a reward uses it up.
             _rewardedCallback = callback;
             if (ATRewardedVideo.Instance.hasAdReady(placementId))
             {
@@ -124,16 +123,16 @@ namespace Mono
         public void onReward(object sender, ATAdEventArgs erg)
         {
             LogHelper.Trace("Developer onReward------->" + AnyThinkAds.ThirdParty.LitJson.JsonMapper.ToJson(erg.callbackInfo.toDictionary()));
-            // The reward reports true, then forces a fresh load so another ad can be ready for the
-            // next showing.
+            // The reward reports true once, then forces a fresh load so another ad can be ready
+            // for the next showing.
             _rewardedCallback?.Invoke(true);
+            _rewardedCallback = null;
             PreLoadRewarded(true);
         }
         public void onAdVideoClosedEvent(object sender, ATAdEventArgs erg)
         {
             LogHelper.Trace("Developer onAdVideoClosedEvent------->" + AnyThinkAds.ThirdParty.LitJson.JsonMapper.ToJson(erg.callbackInfo.toDictionary()));
-            // Closing reports false through the same callback, which onReward does not clear, so
-            // one viewing that fires both events invokes it once with true and once with false.
+            // Closing without a reward reports false; after a reward the callback is already gone.
             _rewardedCallback?.Invoke(false);
         }
         public void startLoadingADSource(object sender, ATAdEventArgs erg)

@@ -50,9 +50,12 @@ namespace Mono
         [CustomMethod(CustomMethodType.FixedUpdate)]
         public void Update()
         {
-            // Normalized time of 1 or more outside a transition means one full pass ended; this
-            // runs each FixedUpdate, so SetResult may be called again after completion.
-            if (_animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1 && !_animator.IsInTransition(0))
+            // Normalized time of 1 or more outside a transition means one full pass of the
+            // requested state ended; until the animator has switched to it, the info still
+            // describes the old state. This runs each FixedUpdate, so SetResult may be called
+            // again after completion.
+            AnimatorStateInfo stateInfo = _animator.GetCurrentAnimatorStateInfo(0);
+            if (stateInfo.fullPathHash == _animHash && stateInfo.normalizedTime >= 1 && !_animator.IsInTransition(0))
             {
                 _cTask?.SetResult();
             }

@@ -103,12 +103,13 @@ namespace Mono
                 return false;
             }
             // The music source is fetched once and reused; a new track replaces the clip on it,
-            // and InitClip clears any task or callback still pending from the previous track
-            // without completing it.
+            // and InitClip completes a task still pending from the previous track and drops its
+            // callback.
             if (_musicAudioData == null)
             {
-                _musicAudioData = new AudioData();
-                await _musicAudioData.InitAudioSource("Music");
+                AudioData musicAudioData = new AudioData();
+                await musicAudioData.InitAudioSource("Music");
+                _musicAudioData ??= musicAudioData;
             }
             await _musicAudioData.InitClip(ConfigComponent.Instance.Get<AudioConfig>(_nameToID[clipName]));
             return true;
@@ -153,8 +154,9 @@ namespace Mono
             AudioData audioData =null;
             // b stays true only if every slot already holds a clip.
             bool b = true;
-            // A slot is free when its audioConfig is null. An empty slot gets an audio source here
-            // and, being unconfigured, is taken at once by the check below.
+            // A slot is free when its audioConfig is null and its audio source is in place. An
+            // empty slot gets an audio source here and, being unconfigured, is taken at once by
+            // the check below.
             for (int i = 0; i < _effectAudioDataArray.Length; i++)
             {
                 if (_effectAudioDataArray[i] == null)
@@ -163,7 +165,7 @@ namespace Mono
                    await audioData.InitAudioSource("AudioSource");
                     b = false;
                 }
-                if (_effectAudioDataArray[i].audioConfig == null)
+                if (_effectAudioDataArray[i].audioConfig == null && _effectAudioDataArray[i].audioSource != null)
                 {
                     audioData = _effectAudioDataArray[i];
                     await audioData.InitClip(ConfigComponent.Instance.Get<AudioConfig>(_nameToID[clipName]));
@@ -228,8 +230,9 @@ namespace Mono
         }
         public async CTask InitClip(AudioConfig config)
         {
-            // Cleared first so a task or callback left from an earlier clip is not fired for the
-            // new one.
+            // A task left from an earlier clip is completed, then cleared with its callback so
+            // neither is fired for the new one.
+            cTask?.SetResult();
             Clean();
             this.audioConfig = config;
             var obj = await ObjectPool.Instance.FetchObjectAsync(config.clipName, config.clipName);

@@ -35,11 +35,11 @@ namespace Mono
             // Fires one bullet per volley until bullet-count upgrades are applied.
             _bulletCount = 1;
             
+            _cdBuffConfig = ConfigComponent.Instance.Get<BuffConfig>(2004);
             _currentCD = _CD = GetCD();
             await ResourcesComponent.Instance.LoadBundleAsync(_belongsTo.droneConfig.droneName);
             transform.GetComponentInChildren<SpriteRenderer>().sprite = ResourcesComponent.Instance.GetSprite(
                 _belongsTo.droneConfig.droneName, _belongsTo.droneConfig.droneName);
-            _cdBuffConfig = ConfigComponent.Instance.Get<BuffConfig>(2004);
             // Recomputes cooldown and bullet count on every drone level-up. Dispose removes this
             // listener.
             EventManager.Instance.AddEventListener(CustomEventType.DroneLvUp, AddBuff);

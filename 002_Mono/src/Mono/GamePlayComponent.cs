@@ -254,9 +254,9 @@ namespace Mono
         [CustomMethod(CustomMethodType.Update)]
         public async void Update()
         {
-            // The last role left is ranked and removed, so this branch runs only once per match.
-            // The match ends here only outside AI mode.
-            if (_allRoleComponents.Count == 1)
+            // The last role left is ranked and removed, so this branch runs only once per match,
+            // and not while the roles are still joining. The match ends here only outside AI mode.
+            if (_allRoleComponents.Count == 1 && !inLocking)
             {
                 _allRoleComponents[0].AddRank();
                 // _roleInfos collects roles in the order they are knocked out, so the winner is

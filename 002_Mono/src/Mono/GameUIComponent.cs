@@ -404,7 +404,7 @@ namespace Mono
         }
 
         /// <summary>
-        /// Disposes the name labels but leaves them in the dictionary, then clears the buff icons.
+        /// Disposes the name labels and empties the dictionary, then clears the buff icons.
         /// </summary>
         public async void Clear()
         {
@@ -412,6 +412,7 @@ namespace Mono
             {
                 kv.Value.Dispose();
             }
+            _nameUIComponentDictionary.Clear();
 
             ClearBuffs();
         }

@@ -92,8 +92,9 @@ namespace Mono
         private void OnTouchEnd()
         {
             _isPressed = false;
-            // Snaps the knob back to rest before listeners hear the release.
+            // Snaps the knob back to rest, with no direction, before listeners hear the release.
             joystickCenter.xy = _origin;
+            _direction = Vector2.zero;
             onTouchEnd?.Invoke();
         }
     }

@@ -1198,7 +1198,7 @@ namespace Mono
             {
                 _roleInfo.isAlive = true;
                 _trailComponent.Resurrection();
-                _curseComponent.Reset();
+                _curseComponent?.Reset();
             }
             else
             {
@@ -1221,7 +1221,7 @@ namespace Mono
                 _roleInfo.ClearOnRebirth(ConfigComponent.Instance.constantConfig.levelExpLookup[0]);
 
                 _trailComponent.Resurrection();
-                _curseComponent.Reset();
+                _curseComponent?.Reset();
 
                 SpeedAttenuation();
             }
@@ -1314,8 +1314,13 @@ namespace Mono
                 // 复活
                 Resurrection(GamePlayComponent.Instance.gamePlayModel);
 
-                // The curse view and the role are moved together so the view stays on its owner.
-                _curseComponent.transform.localPosition = transform.localPosition = GamePlayComponent.Instance.rectMapComponent.CellToWorld(GamePlayComponent.Instance.GetBornPoint()) + GamePlayComponent.Instance.rectMapComponent.offset;
+                // The curse view, if there is one, and the role are moved together so the view
+                // stays on its owner.
+                transform.localPosition = GamePlayComponent.Instance.rectMapComponent.CellToWorld(GamePlayComponent.Instance.GetBornPoint()) + GamePlayComponent.Instance.rectMapComponent.offset;
+                if (_curseComponent != null)
+                {
+                    _curseComponent.transform.localPosition = transform.localPosition;
+                }
                 _trailComponent.trailRenderer.Clear();
                 _trailComponent.trailRenderer.emitting = true;
 

@@ -81,9 +81,7 @@ namespace Mono
             if (_trailRenderer.time+time > _roleComponent.roleInfo.maxTrailTime)
             {
                 //时间达到上限
-                _trailRenderer.time = _roleComponent.roleInfo.maxTrailTime;
-                // The cap path sets the time directly and skips SetTime, so radii, camera FOV and
-                // width are not refreshed here.
+                SetTime(_roleComponent.roleInfo.maxTrailTime);
                 return;
             }
 
@@ -100,8 +98,7 @@ namespace Mono
             if (_trailRenderer.time-time < ConfigComponent.Instance.constantConfig.minTrailTime)
             {
                 //时间设为最小值
-                _trailRenderer.time = ConfigComponent.Instance.constantConfig.minTrailTime;
-                // As with the cap, clamping to the minimum bypasses SetTime and its refreshes.
+                SetTime(ConfigComponent.Instance.constantConfig.minTrailTime);
                 return;
             }
             

@@ -62,6 +62,7 @@ namespace Mono
             {
                 case WindowAnimationType.None:
                 case WindowAnimationType.Effect:
+                case WindowAnimationType.Tips:
                     OnShown();
                     break;
                 
@@ -116,6 +117,7 @@ namespace Mono
             {
                 case WindowAnimationType.None:
                 case WindowAnimationType.Effect:
+                case WindowAnimationType.Tips:
                     HideImmediately();
                     break;
                 

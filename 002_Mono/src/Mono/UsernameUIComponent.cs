@@ -90,7 +90,7 @@ namespace Mono
                     // k is the slope from the centre; where |k| is below height/width the ray
                     // meets a side edge, otherwise the top or bottom.
                     float k = _screenPos.y / _screenPos.x;
-                    if ((k>0 && k<1*Screen.height/Screen.width)||(k<0&& k>-1*Screen.height/Screen.width))
+                    if ((k>0 && k<1f*Screen.height/Screen.width)||(k<0&& k>-1f*Screen.height/Screen.width))
                     {
                         if (_screenPos.x > _center.x - _xOffset)
                         {

@@ -129,9 +129,8 @@ namespace Mono.BehaviorTree.Tasks.Conditionals
 
         public override TaskStatus OnUpdate()
         {
-            // Unlike the role check, IsDisposed is not tested here, so a disposed prop target
-            // still counts.
-            if (_roleComponent.currentPropTarget != null)
+            // A prop target that has been disposed no longer counts.
+            if (_roleComponent.currentPropTarget != null && !_roleComponent.currentPropTarget.IsDisposed)
             {
                 return TaskStatus.Success;
             }
