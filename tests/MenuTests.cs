@@ -19,6 +19,9 @@ public class MenuTests
         Start();
         Assert.Equal(("Player", 101, 101), (Profile.playerName, Profile.droneID, Profile.remoteControlID));
         Assert.Equal((1, 1), (BagComponent.Instance.GetItem(1101).count, BagComponent.Instance.GetItem(1201).count));
+        // The last of an item can be used.
+        BagComponent.Instance.UseItem(1201, 1);
+        Assert.Equal(0, BagComponent.Instance.GetItem(1201).count);
         Assert.Equal("Start", Find(Menu, "b1").text);
         Assert.True(Define.AIModel);
         var roles = GamePlayComponent.Instance.allRoleComponents.ToList();
@@ -31,6 +34,11 @@ public class MenuTests
     [Fact]
     public void SettingsSwitchAndAreStillThereAfterARestart()
     {
+        // A save before anything has read the profile is written all the same.
+        Clean();
+        PlayerPrefsServices.sharedInstance.Save();
+        Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "PlayerPrefs.json")));
+
         Start(null, SystemLanguage.German);
         string data = Application.persistentDataPath;
         Click(Menu, "b2");

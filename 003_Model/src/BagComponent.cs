@@ -58,10 +58,9 @@ namespace Model
 		public void UseItem(int configID, int count)
 		{
 			Item item;
-			// Use succeeds only when the stock is strictly greater than count, so 3 of 3 is
-			// refused and an item never drops to zero. Otherwise nothing changes and nothing is
-			// reported.
-			if (count > 0 && this._backpack.TryGetValue(configID, out item) && item.count > count)
+			// Use succeeds when the stock covers count, so 3 of 3 uses the last ones. Otherwise
+			// nothing changes and nothing is reported.
+			if (count > 0 && this._backpack.TryGetValue(configID, out item) && item.count >= count)
 			{
 				item.count -= count;
 				PlayerPrefsServices.sharedInstance.playerBaseData.items = JsonConvert.SerializeObject(this._backpack);

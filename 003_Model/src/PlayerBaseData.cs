@@ -167,8 +167,8 @@ namespace Model
 					PlayerPrefsHelper.SetLong("Timestamp", this._timestamp);
 				}
 				// The stored time only moves forward. An earlier value leaves it as it is, e.g. a
-				// stored 500 and a value of 400 keeps 500.
-				if (this._timestamp < value)
+				// stored 500 and a value of 400 keeps 500; the getter reads the stored time first.
+				if (this.timestamp < value)
 				{
 					PlayerPrefsHelper.SetLong("Timestamp", value);
 				}

@@ -39,11 +39,11 @@ namespace Model
 
 		/// <summary>
 		/// The timestamp setter only ever moves forward, so it stays at the latest of stored and
-		/// current time. Touching playerBaseData above makes sure _playerBaseData exists first.
+		/// current time. Going through playerBaseData makes sure _playerBaseData exists first.
 		/// </summary>
 		public void Save()
 		{
-			this._playerBaseData.timestamp = TimeHelper.ClientNow();
+			this.playerBaseData.timestamp = TimeHelper.ClientNow();
 			PlayerPrefs.Save();
 		}
 	}
