@@ -65,6 +65,7 @@ namespace Common
                     {
                         item.isCompleted = true;
                         PlayerPrefsServices.sharedInstance.playerBaseData.tasks = JsonConvert.SerializeObject(_taskConfigs);
+                        PlayerPrefsServices.sharedInstance.Save();
 
                         // items and itemsNum are paired by index; itemsNum must be at least as
                         // long as items.
