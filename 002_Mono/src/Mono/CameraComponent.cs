@@ -30,7 +30,10 @@ namespace Mono
         {
             Instance = this;
             mainCamera = Camera.main;
-            _transform = mainCamera.transform;
+            if (mainCamera != null)
+            {
+                _transform = mainCamera.transform;
+            }
         }
 
         [CustomMethod(CustomMethodType.Update)]

@@ -264,7 +264,7 @@ namespace Mono
                 _roleInfos.Add(_allRoleComponents[0].roleInfo);
                 EventManager.Instance.Dispatch(CustomEventType.RefreshPlayersInfo);
                 _allRoleComponents.RemoveAt(0);
-                TimerComponent.Instance.WaitFrameAsync();
+                await TimerComponent.Instance.WaitFrameAsync();
                 if (!Define.AIModel)
                 {
                     CameraComponent.Instance.LookAt(null);

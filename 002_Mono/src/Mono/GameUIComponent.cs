@@ -108,15 +108,15 @@ namespace Mono
             }
             else
             {
-                // The zero padding is written by hand. The minutes always get a leading "0", so
-                // 600 seconds or more shows three digits, for example "010:00".
+                // The seconds' zero padding is written by hand; the minutes take two digits or more,
+                // for example "10:00".
                 if (_time % 60 >= 10)
                 {
-                    _countdownTextField.text = $"0{Mathf.FloorToInt(_time / 60)}:{_time % 60}";
+                    _countdownTextField.text = $"{Mathf.FloorToInt(_time / 60):00}:{_time % 60}";
                 }
                 else
                 {
-                    _countdownTextField.text = $"0{Mathf.FloorToInt(_time / 60)}:0{_time % 60}";
+                    _countdownTextField.text = $"{Mathf.FloorToInt(_time / 60):00}:0{_time % 60}";
                 }
             }
             

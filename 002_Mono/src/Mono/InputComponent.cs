@@ -85,7 +85,6 @@ namespace Mono
             }
             if (Input.GetKeyUp(KeyCode.Mouse0))
             {
-                _pressPos = Vector2.zero;
                 _upPos = Input.mousePosition;
                 _upTime = TimeHelper.ClientNow();
                 // Clearing the last direction lets the next stroke repeat it.
@@ -93,7 +92,6 @@ namespace Mono
                 if (!_isPointerUI)
                 {
                     _isPointerUI = false;
-                    _pressPos = Vector2.zero;
                     _upPos = Input.mousePosition;
                     _upTime = TimeHelper.ClientNow();
                     if (Vector2.Distance(_upPos, _pressPos) < 10 && _upTime - _pressTime < 300)
@@ -106,6 +104,8 @@ namespace Mono
                 {
                     _isPointerUI = false;
                 }
+                // Cleared only after the tap check, which measures from the press position.
+                _pressPos = Vector2.zero;
             }
         }
         /// <summary>

@@ -77,7 +77,7 @@ namespace Mono
                 _toggleButton.GetChild("n0").text = LanguageHelper.GetLanguage(1204);
             }
             
-            // This is added on every Init with no matching removal in this class.
+            // Added on every Init; Close removes it.
             Core.Singleton<EventManager>.Instance.AddEventListener(CustomEventType.RefreshCustomImage, RefreshSkin);
             RefreshSkin(null);
             return base.Init();
@@ -230,6 +230,7 @@ namespace Mono
                 _gloryComponent.Close();
                 _gloryComponent = null;
             }
+            Core.Singleton<EventManager>.Instance.RemoveEventListener(CustomEventType.RefreshCustomImage, RefreshSkin);
             
             base.Close();
         }

@@ -39,7 +39,7 @@ namespace Mono
             { 
                 // Above six, the step is 150 / maxKill in integer division. For example, with
                 // maxKill 10 and 10 kills: 150 + 9 * 15 = 285.
-                mainView.width = 150 + (roleInfo.killCount - 1) * (150 / maxKill); 
+                mainView.width = System.Math.Max(150, 150 + (roleInfo.killCount - 1) * (150 / maxKill)); 
                 return;
             }
 

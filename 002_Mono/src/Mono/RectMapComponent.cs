@@ -503,9 +503,8 @@ namespace Mono
                 return new List<Vector3Int>();
             }
             List<Vector3Int> result = await Seek(origin, target, tempClose);
-            // The result holds cell positions, which go through WorldToCell again before this
-            // comparison.
-            if (result.Count > 0 && WorldToCell(result[0]) - origin == Vector3Int.zero)
+            // The result holds cell positions, compared with the origin cell as they are.
+            if (result.Count > 0 && result[0] - origin == Vector3Int.zero)
             {
                 result.RemoveAt(0);
             }
@@ -521,7 +520,7 @@ namespace Mono
                 return;
             }
             List<Vector3Int> result = await Seek(origin, target, tempClose);
-            if (result.Count > 0 && WorldToCell(result[0]) - origin == Vector3Int.zero)
+            if (result.Count > 0 && result[0] - origin == Vector3Int.zero)
             {
                 result.RemoveAt(0);
             }

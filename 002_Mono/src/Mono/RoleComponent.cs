@@ -1553,6 +1553,7 @@ namespace Mono
                 // the full count each time.
                 _roleInfo.attackAdd = ConfigComponent.Instance.constantConfig.baseAttack * _tempBagComponent.GetItem((int)BuffShopType.Attack).count * ConfigComponent.Instance.Get<BuffConfig>((int)BuffShopType.Attack).value / 100;
                 SetWarnRadius();
+                SetRetreatRadius();
             }
             else
             {

@@ -53,8 +53,8 @@ namespace Mono
         }
 
         /// <summary>
-        /// Width is scaled by the trail's time over the configured time span. Example: time 4, min
-        /// 2, max 10, widths 0.5 to 1.5 gives 0.5 + (4/8)*1.0 = 1.0.
+        /// Width is scaled by the trail's time above the minimum over the configured time span.
+        /// Example: time 4, min 2, max 10, widths 0.5 to 1.5 gives 0.5 + (2/8)*1.0 = 0.75.
         /// </summary>
         public void RefreshWidth()
         {
@@ -65,7 +65,7 @@ namespace Mono
             var waitRange = (ConfigComponent.Instance.constantConfig.maxTrialWidth  - ConfigComponent.Instance.constantConfig.minTrialWidth);
             
             //当前范围
-            var currentRange = (_trailRenderer.time / timeRange) * waitRange;
+            var currentRange = ((_trailRenderer.time - ConfigComponent.Instance.constantConfig.minTrailTime) / timeRange) * waitRange;
             
             // Start and end widths are kept equal, so the trail has one constant width.
             _trailRenderer.startWidth = _trailRenderer.endWidth = ConfigComponent.Instance.constantConfig.minTrialWidth + currentRange;
