@@ -10,6 +10,6 @@ namespace Common
 	public class ConfigAttribute : Attribute
 	{
 		public string assetBundle { get; set; }
-		public string prefab { get; set; }
+		public string asset { get; set; }
     }
 }

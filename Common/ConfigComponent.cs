@@ -41,14 +41,14 @@ namespace Common
 						continue;
 					}
 
-					if (!(type.GetCustomAttribute(typeof(ConfigAttribute)) is ConfigAttribute mockSceneAttribute))
+					if (!(type.GetCustomAttribute(typeof(ConfigAttribute)) is ConfigAttribute configAttribute))
 					{
 						Core.LogHelper.Error("配置文件类" + type.Name + "没有添加ConfigAttribute!");
 						continue;
 					}
 
-					ResourcesComponent.Instance.LoadBundle(mockSceneAttribute.assetBundle);
-					TextAsset asset = (TextAsset) ResourcesComponent.Instance.GetAsset(mockSceneAttribute.assetBundle, mockSceneAttribute.prefab);
+					ResourcesComponent.Instance.LoadBundle(configAttribute.assetBundle);
+					TextAsset asset = (TextAsset) ResourcesComponent.Instance.GetAsset(configAttribute.assetBundle, configAttribute.asset);
 					// The cast yields null when the JSON does not deserialize to a ConfigHolder,
 					// which the next check catches.
 					configHolder = JsonHelper.FromJson(asset.text, type) as ConfigHolder;

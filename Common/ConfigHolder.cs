@@ -9,7 +9,7 @@ namespace Common {
         public abstract Type ConfigType { get; }
         public abstract IConfig GetFirst();
         public abstract List<IConfig> GetAll();
-        public abstract IConfig TryGet(int type);
+        public abstract IConfig TryGet(int id);
         public virtual void Init() { }
     }
 
@@ -33,10 +33,10 @@ namespace Common {
 
         public override Type ConfigType => typeof(T);
 
-        public override IConfig TryGet(int type)
+        public override IConfig TryGet(int id)
         {
             // The int ID widens to the long key, so 5 matches a config whose GetID returns 5.
-            if (!this._dictionary.TryGetValue(type, out IConfig config))
+            if (!this._dictionary.TryGetValue(id, out IConfig config))
             {
                 return null;
             }

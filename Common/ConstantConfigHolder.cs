@@ -3,7 +3,7 @@ namespace Common
 	/// <summary>
 	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
 	/// </summary>
-	[Config(assetBundle = "ConstantConfig", prefab = "ConstantConfig")]
+	[Config(assetBundle = "ConstantConfig", asset = "ConstantConfig")]
 	public class ConstantConfigHolder: ConfigHolder<ConstantConfig>
 	{
 	}

@@ -3,7 +3,7 @@ namespace Common
 	/// <summary>
 	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
 	/// </summary>
-	[Config(assetBundle = "DroneConfig", prefab = "DroneConfig")]
+	[Config(assetBundle = "DroneConfig", asset = "DroneConfig")]
 	public class DroneConfigHolder: ConfigHolder<DroneConfig>
 	{
 	}

@@ -3,7 +3,7 @@ namespace Common
 	/// <summary>
 	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
 	/// </summary>
-	[Config(assetBundle = "DropConfig", prefab = "DropConfig")]
+	[Config(assetBundle = "DropConfig", asset = "DropConfig")]
 	public class DropConfigHolder: ConfigHolder<DropConfig>
 	{
 	}

@@ -3,7 +3,7 @@ namespace Common
 	/// <summary>
 	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
 	/// </summary>
-	[Config(assetBundle = "DropGroupConfig", prefab = "DropGroupConfig")]
+	[Config(assetBundle = "DropGroupConfig", asset = "DropGroupConfig")]
 	public class DropGroupConfigHolder: ConfigHolder<DropGroupConfig>
 	{
 	}

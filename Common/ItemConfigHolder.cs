@@ -3,7 +3,7 @@ namespace Common
 	/// <summary>
 	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
 	/// </summary>
-	[Config(assetBundle = "ItemConfig", prefab = "ItemConfig")]
+	[Config(assetBundle = "ItemConfig", asset = "ItemConfig")]
 	public class ItemConfigHolder: ConfigHolder<ItemConfig>
 	{
 	}

@@ -3,7 +3,7 @@ namespace Common
 	/// <summary>
 	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
 	/// </summary>
-	[Config(assetBundle = "LanguageConfig", prefab = "LanguageConfig")]
+	[Config(assetBundle = "LanguageConfig", asset = "LanguageConfig")]
 	public class LanguageConfigHolder: ConfigHolder<LanguageConfig>
 	{
 	}

@@ -3,7 +3,7 @@ namespace Common
 	/// <summary>
 	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
 	/// </summary>
-	[Config(assetBundle = "RemoteControlConfig", prefab = "RemoteControlConfig")]
+	[Config(assetBundle = "RemoteControlConfig", asset = "RemoteControlConfig")]
 	public class RemoteControlConfigHolder: ConfigHolder<RemoteControlConfig>
 	{
 	}

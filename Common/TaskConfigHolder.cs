@@ -3,7 +3,7 @@ namespace Common
 	/// <summary>
 	/// Maps the holder to its bundle and asset name, loaded by ConfigComponent.Preload.
 	/// </summary>
-	[Config(assetBundle = "TaskConfig", prefab = "TaskConfig")]
+	[Config(assetBundle = "TaskConfig", asset = "TaskConfig")]
 	public class TaskConfigHolder: ConfigHolder<TaskConfig>
 	{
 	}

@@ -226,10 +226,10 @@ namespace Model
 			{
 				if (!PlayerPrefsHelper.HasKey("Items"))
 				{
-					SortedDictionary<int, Item> itemss = new SortedDictionary<int, Item>();
-					itemss.Add(1101, new Item(1101,1));
-					itemss.Add(1201, new Item(1201, 1));
-					PlayerPrefsHelper.SetString("Items", JsonConvert.SerializeObject(itemss));
+					SortedDictionary<int, Item> startItems = new SortedDictionary<int, Item>();
+					startItems.Add(1101, new Item(1101,1));
+					startItems.Add(1201, new Item(1201, 1));
+					PlayerPrefsHelper.SetString("Items", JsonConvert.SerializeObject(startItems));
 				}
 				return PlayerPrefsHelper.GetString("Items");
 			}

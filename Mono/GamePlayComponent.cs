@@ -102,7 +102,7 @@ namespace Mono
                 _rectMapComponent.CellToWorld(GetBornPoint()) +
                 _rectMapComponent.offset;
             _roleComponent.GenerateCurse();
-            // The player joins the role list, and Define.Number - 1 enemies fill the rest of the
+            // The player joins the role list, and Define.RoleCount - 1 enemies fill the rest of the
             // match.
             _allRoleComponents.Add(roleComponent);
 
@@ -115,7 +115,7 @@ namespace Mono
 
             using (ListComponent<CTask<RoleComponent>> tasks = ListComponent<CTask<RoleComponent>>.Create())
             {
-                for (int i = 0; i < Define.Number - 1; i++)
+                for (int i = 0; i < Define.RoleCount - 1; i++)
                 {
                     tasks.List.Add(GenerateEnemy());
                 }
@@ -179,8 +179,8 @@ namespace Mono
             await FirstGenerateProp();
             using (ListComponent<CTask<RoleComponent>> tasks = ListComponent<CTask<RoleComponent>>.Create())
             {
-                // AI mode spawns a full set of Define.Number AI roles.
-                for (int i = 0; i < Define.Number; i++)
+                // AI mode spawns a full set of Define.RoleCount AI roles.
+                for (int i = 0; i < Define.RoleCount; i++)
                 {
                     tasks.List.Add(GenerateEnemy());
                 }
@@ -384,9 +384,9 @@ namespace Mono
                     }
                 }
 
-                // The wait grows as roles are knocked out. For example, with Number 10 and 4 alive
+                // The wait grows as roles are knocked out. For example, with RoleCount 10 and 4 alive
                 // it is 500 + 6 × 50 = 800.
-                await TimerComponent.Instance.WaitAsync(500 + (Define.Number - _allRoleComponents.Count) * 50);
+                await TimerComponent.Instance.WaitAsync(500 + (Define.RoleCount - _allRoleComponents.Count) * 50);
 
                 _propGenerateCD = false;
             }

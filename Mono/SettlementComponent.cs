@@ -42,7 +42,7 @@ namespace Mono
             _returnButton.onClick.Add(OnClickReturn);
             
             
-            // Sized to hold one widget per list row; Define.Number must not exceed 32 or
+            // Sized to hold one widget per list row; Define.RoleCount must not exceed 32 or
             // ItemRenderer indexes past the end.
             _rankWidgets = new RankWidget[32];
             _t0=mainView.GetTransition("t0");
@@ -73,15 +73,15 @@ namespace Mono
         }
 
         /// <summary>
-        /// Rows fill from the bottom: with Define.Number 10 and 3 roleInfos left, index 7 shows
+        /// Rows fill from the bottom: with Define.RoleCount 10 and 3 roleInfos left, index 7 shows
         /// roleInfos[2].
         /// </summary>
         private void UpdateRankList(CustomEventArgs customEventArgs)
         {
-            // Each time the event fires, the row at Number - Count is filled and scrolled into
+            // Each time the event fires, the row at RoleCount - Count is filled and scrolled into
             // view, so entries appear as players drop out.
-            int index = Define.Number-GamePlayComponent.Instance.roleInfos.Count;
-            _rankWidgets[index].InitWithData(GamePlayComponent.Instance.roleInfos[Define.Number-index-1]);
+            int index = Define.RoleCount-GamePlayComponent.Instance.roleInfos.Count;
+            _rankWidgets[index].InitWithData(GamePlayComponent.Instance.roleInfos[Define.RoleCount-index-1]);
             _gList.ScrollToView(index);
         }
 
@@ -101,11 +101,11 @@ namespace Mono
                 _rankWidgets[index] = UIManager.Instance.CreateGComponent<RankWidget>(item.asCom, this);
             }
             
-            // Row index maps to roleInfos[Number - index - 1]; rows without a matching entry get a
+            // Row index maps to roleInfos[RoleCount - index - 1]; rows without a matching entry get a
             // placeholder numbered index + 1.
-            if (GamePlayComponent.Instance.roleInfos.Count > 0 && Define.Number-index <= GamePlayComponent.Instance.roleInfos.Count)
+            if (GamePlayComponent.Instance.roleInfos.Count > 0 && Define.RoleCount-index <= GamePlayComponent.Instance.roleInfos.Count)
             {
-                _rankWidgets[index].InitWithData(GamePlayComponent.Instance.roleInfos[Define.Number-index-1]);
+                _rankWidgets[index].InitWithData(GamePlayComponent.Instance.roleInfos[Define.RoleCount-index-1]);
             }
             else
             {
@@ -236,7 +236,7 @@ namespace Mono
             await UIManager.Instance.AddPackageAsync("Main");
             RefreshTitle();
 
-            _gList.numItems = Define.Number;
+            _gList.numItems = Define.RoleCount;
 
             // Countdown starts at 5: the label shows 5, then 4 down to 0, once a second, and the
             // final callback clears the number and plays t0.

@@ -59,7 +59,7 @@ namespace Mono
             if (_killCount != _roleComponent.roleInfo.killCount)
             {
                 _killCount = _roleComponent.roleInfo.killCount;
-                _nameTextField.color = ColorHelper.GetNameColor2(_roleComponent.roleInfo.killCount);
+                _nameTextField.color = ColorHelper.GetMapNameColor(_roleComponent.roleInfo.killCount);
             }
             
             _rawScreenPos = _screenPos = PositionHelper.Unity2FGUI(_roleComponent.transform.position);

@@ -23,8 +23,8 @@ public class MatchTests
     {
         StartMatch();
         Assert.Equal(1, Profile.playCount);
-        Assert.Equal(Define.Number, Play.allRoleComponents.Count);
-        Assert.Equal(Define.Number - 1, Play.allRoleComponents.Count(role => role.isEnemy));
+        Assert.Equal(Define.RoleCount, Play.allRoleComponents.Count);
+        Assert.Equal(Define.RoleCount - 1, Play.allRoleComponents.Count(role => role.isEnemy));
         Assert.NotEmpty(Play.allPropComponents);
         Assert.NotEmpty(Play.rectMapComponent.Children.Values.OfType<BrokenPropComponent>());
         Tilemap barriers = Play.rectMapComponent.grid.transform.Find("TilemapB").GetComponent<Tilemap>();
@@ -33,7 +33,7 @@ public class MatchTests
         Assert.Matches(new Regex(@"^02:5\d$"), Find(Hud, "n1").text);
         Assert.Equal("Kill: 0", Find(Hud, "n2").text);
         Assert.Equal("1", Find(Hud, "n5/n6").text);
-        Assert.Equal(Define.Number, UIManager.Instance.GetComponent<GameUIComponent>().Children.Values.OfType<UsernameUIComponent>().Count());
+        Assert.Equal(Define.RoleCount, UIManager.Instance.GetComponent<GameUIComponent>().Children.Values.OfType<UsernameUIComponent>().Count());
         Assert.True(Vector2.Distance(Camera.main.transform.position, Player.transform.position) < 3);
 
         // A near rival off the right edge, up a slope steeper than one, is marked on that edge.
@@ -410,7 +410,7 @@ public class MatchTests
         Assert.Equal((1, LanguageHelper.GetLanguage(1017)), (Player.roleInfo.rank, Find(view, "n16").text));
         Assert.Equal(UIPackage.GetItemURL("Main", "Label_Ribbon00_Color_Red"), Find(view, "n21").asLoader.url);
         GComponent rows = Find(view, "n17").asCom;
-        Assert.Equal(Enumerable.Range(0, Define.Number).Select(i => Play.roleInfos[Define.Number - 1 - i].name), Enumerable.Range(0, Define.Number).Select(i => Find(rows.GetChildAt(i).asCom, "n3").text));
+        Assert.Equal(Enumerable.Range(0, Define.RoleCount).Select(i => Play.roleInfos[Define.RoleCount - 1 - i].name), Enumerable.Range(0, Define.RoleCount).Select(i => Find(rows.GetChildAt(i).asCom, "n3").text));
         Assert.Equal(1, Profile.model1winCount);
         Assert.Equal((1, 1), (BagComponent.Instance.GetItem(1102).count, BagComponent.Instance.GetItem(1103).count));
         Assert.Equal(LanguageHelper.GetLanguage(1015) + 5, Find(view, "n14/n5").text);
@@ -421,7 +421,7 @@ public class MatchTests
         Player.roleInfo.killCount = 1;
         Click(view, "n14");
         RunUntil(() => Settlement == null && !Play.inLocking, 600);
-        Assert.Equal((Define.Number, 0), (Play.allRoleComponents.Count, Player.roleInfo.killCount));
+        Assert.Equal((Define.RoleCount, 0), (Play.allRoleComponents.Count, Player.roleInfo.killCount));
         Assert.Equal((1, 2), (Profile.killCount, Profile.playCount));
         Player.roleInfo.killCount = 5;
         foreach (RoleComponent bot in Play.allRoleComponents.Where(role => role.isEnemy).ToList())
@@ -435,7 +435,7 @@ public class MatchTests
         Assert.Equal((6, 2, 5), (Profile.killCount, Profile.model1winCount, Profile.model1SingleKillCount));
         Assert.Equal(1, BagComponent.Instance.GetItem(1203).count);
         Assert.Null(UIManager.Instance.GetComponent<GameUIComponent>());
-        RunUntil(() => Play.allRoleComponents.Count == Define.Number && !Play.inLocking, 600);
+        RunUntil(() => Play.allRoleComponents.Count == Define.RoleCount && !Play.inLocking, 600);
 
         // Completed tasks are still completed after a restart of the program.
         Start(Application.persistentDataPath);

@@ -28,7 +28,7 @@ public class MenuTests
         Assert.All(roles, role => Assert.True(role.isEnemy));
         Vector3[] before = roles.Select(role => role.transform.position).ToArray();
         Seconds(2);
-        Assert.True(roles.Where((role, i) => role.transform.position != before[i]).Count() > Define.Number / 2);
+        Assert.True(roles.Where((role, i) => role.transform.position != before[i]).Count() > Define.RoleCount / 2);
     }
 
     [Fact]

@@ -44,7 +44,7 @@ public static class TestGame
         camera.AddComponent<Camera>().orthographic = true;
         new GameObject("Init").AddComponent<Init>();
         RunUntil(() => UIManager.Instance?.GetComponent<MainUIComponent>()?.isShow == true
-            && GamePlayComponent.Instance.allRoleComponents.Count == Define.Number && !GamePlayComponent.Instance.inLocking, 600);
+            && GamePlayComponent.Instance.allRoleComponents.Count == Define.RoleCount && !GamePlayComponent.Instance.inLocking, 600);
     }
 
     public static GComponent Menu => UIManager.Instance.GetComponent<MainUIComponent>().mainView;

@@ -4,8 +4,8 @@ namespace Core
 {
     public static class Define
     {
-        // Roles in a match: the player and Number - 1 computer roles.
-        public const int Number = 10;
+        // Roles in a match: the player and RoleCount - 1 computer roles.
+        public const int RoleCount = 10;
 
         // True while the backdrop match of computer roles runs behind the main menu.
         public static bool AIModel;

@@ -4,7 +4,7 @@ namespace Core
 {
     /// <summary>
     /// Name colour by kill count, in tiers: 0 white, 1-2 green, 3-4 blue, 5-6 purple, 7 or more
-    /// orange. GetNameColor is for text on panels, GetNameColor2 the lighter tones for names
+    /// orange. GetNameColor is for text on panels, GetMapNameColor the lighter tones for names
     /// drawn over the map.
     /// </summary>
     public static class ColorHelper
@@ -24,7 +24,7 @@ namespace Core
             return _panelColors[Tier(killCount)];
         }
 
-        public static Color GetNameColor2(int killCount)
+        public static Color GetMapNameColor(int killCount)
         {
             return _mapColors[Tier(killCount)];
         }
