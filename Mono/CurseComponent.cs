@@ -19,7 +19,7 @@ namespace Mono
         private float _CD;
         private float _currentCD;
         private int _bulletCount;
-        private Vector3 _tempPos;
+        private Vector3 _firePos;
         private Vector3 _offset;
 
         [CustomMethod(CustomMethodType.Awake)]
@@ -145,17 +145,17 @@ namespace Mono
             switch (_bulletCount)
             {
                 case 1:
-                    _tempPos = transform.localPosition.V2().V3();
+                    _firePos = transform.localPosition.V2().V3();
                     // Adds up to ±0.5 of random spread on each axis of the aim point.
                     _offset = new Vector3(RandomHelper.RandomFloat(-0.5f, 0.5f), RandomHelper.RandomFloat(-0.5f, 0.5f), 0);
-                    await ComponentHelper.Fetch<BulletComponent, RoleComponent, Vector3, Vector3>(_belongsTo, _tempPos,
+                    await ComponentHelper.Fetch<BulletComponent, RoleComponent, Vector3, Vector3>(_belongsTo, _firePos,
                         _targetRole.transform.localPosition + _offset, this, Define.effect);
                     break;
                 case 2:
-                    _tempPos = transform.localPosition.V2().V3();
+                    _firePos = transform.localPosition.V2().V3();
                     _offset = new Vector3(RandomHelper.RandomFloat(-0.5f, 0.5f), RandomHelper.RandomFloat(-0.5f, 0.5f), 0);
                     await ComponentHelper.Fetch<BulletComponent, RoleComponent, Vector3, Vector3>(_belongsTo,
-                        _tempPos,
+                        _firePos,
                         _targetRole.transform.localPosition + _offset, this, Define.effect);
                     await TimerComponent.Instance.WaitAsync(50);
                     // The target can die or be disposed during the wait, so it is checked again
@@ -165,15 +165,15 @@ namespace Mono
                     {
                         _offset = new Vector3(RandomHelper.RandomFloat(-0.5f, 0.5f), RandomHelper.RandomFloat(-0.5f, 0.5f), 0);
                         await ComponentHelper.Fetch<BulletComponent, RoleComponent, Vector3, Vector3>(_belongsTo,
-                            _tempPos,
+                            _firePos,
                             _targetRole.transform.localPosition + _offset, this, Define.effect);
                     }
                     break;
                 case 3:
-                    _tempPos = transform.localPosition.V2().V3();
+                    _firePos = transform.localPosition.V2().V3();
                     _offset = new Vector3(RandomHelper.RandomFloat(-0.5f, 0.5f), RandomHelper.RandomFloat(-0.5f, 0.5f), 0);
                     await ComponentHelper.Fetch<BulletComponent, RoleComponent, Vector3, Vector3>(_belongsTo,
-                        _tempPos,
+                        _firePos,
                         _targetRole.transform.localPosition + _offset, this, Define.effect);
                     await TimerComponent.Instance.WaitAsync(50);
                     if (_targetRole != null && _targetRole.roleInfo.isAlive &&
@@ -181,7 +181,7 @@ namespace Mono
                     {
                         _offset = new Vector3(RandomHelper.RandomFloat(-0.5f, 0.5f), RandomHelper.RandomFloat(-0.5f, 0.5f), 0);
                         await ComponentHelper.Fetch<BulletComponent, RoleComponent, Vector3, Vector3>(_belongsTo,
-                            _tempPos,
+                            _firePos,
                             _targetRole.transform.localPosition + _offset, this, Define.effect);
                     }
 
@@ -191,7 +191,7 @@ namespace Mono
                     {
                         _offset = new Vector3(RandomHelper.RandomFloat(-0.5f, 0.5f), RandomHelper.RandomFloat(-0.5f, 0.5f), 0);
                         await ComponentHelper.Fetch<BulletComponent, RoleComponent, Vector3, Vector3>(_belongsTo,
-                            _tempPos,
+                            _firePos,
                             _targetRole.transform.localPosition + _offset, this, Define.effect);
                     }
 

@@ -9,7 +9,7 @@ namespace Mono
     [ResBinding(assetBundle = "Prop", resource = "Prop")]
     public class PropComponent : Unit
     {
-        private Transform _rang;
+        private Transform _range;
         private ItemConfig _itemConfig;
         public ItemConfig itemConfig => _itemConfig;
         [CustomMethod]
@@ -31,16 +31,16 @@ namespace Mono
         async void Init()
         {
             // The first child is the range marker, shown only for items whose config type is 1.
-            _rang = transform.GetChild(0).transform;
+            _range = transform.GetChild(0);
             try
             {
                 if (_itemConfig.type == 1)
                 {
-                    _rang.gameObject.SetActive(true);
+                    _range.gameObject.SetActive(true);
                 }
                 else
                 {
-                    _rang.gameObject.SetActive(false);
+                    _range.gameObject.SetActive(false);
                 }
             }
             catch (System.Exception e)

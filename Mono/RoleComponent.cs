@@ -113,8 +113,8 @@ namespace Mono
         public PropComponent nextPropTarget;
 
         //最后被哪个玩家击杀
-        private List<RoleComponent> _beHitTRoleComponents;
-        public List<RoleComponent> beHitTRoleComponents { get { return _beHitTRoleComponents; } }
+        private List<RoleComponent> _beHitRoleComponents;
+        public List<RoleComponent> beHitRoleComponents { get { return _beHitRoleComponents; } }
 
         //角色警示范围
         private float _warnRadius;
@@ -135,7 +135,7 @@ namespace Mono
         /// Stays one world unit behind the role while moving straight and sits on the role when
         /// stopped.
         /// </summary>
-        public Vector3 follwPos = Vector3.zero;
+        public Vector3 followPos = Vector3.zero;
 
         #region Public
 
@@ -147,7 +147,7 @@ namespace Mono
             Awake(transform);
 
             _orders = new List<BehaviorOrder>();
-            _beHitTRoleComponents = new List<RoleComponent>();
+            _beHitRoleComponents = new List<RoleComponent>();
 
             _tempBagComponent = AddComponent<TempBagComponent, bool>(false);
 
@@ -271,7 +271,7 @@ namespace Mono
                 var behaviorTreeConfig = (await ObjectPool.Instance.FetchObjectAsync("PlayerBehavior",
                     "PlayerBehavior")) as BehaviorDesigner.Runtime.ExternalBehaviorTree;
                 _behaviorTree = transform.gameObject.AddComponent<BehaviorDesigner.Runtime.BehaviorTree>();
-                _behaviorTree.ExternalBehavior = behaviorTreeConfig as BehaviorDesigner.Runtime.ExternalBehavior;
+                _behaviorTree.ExternalBehavior = behaviorTreeConfig;
                 BehaviorDesigner.Runtime.SharedRoleComponent sharedRoleComponent = this;
                 // The tree reads this role through the shared variable "roleComponent".
                 // Resurrection resets that same variable by name.
@@ -463,7 +463,7 @@ namespace Mono
                 }
 
                 transform.position += _direction * Time.deltaTime * _roleInfo.speed;
-                follwPos = transform.position - _direction;
+                followPos = transform.position - _direction;
                 return;
             }
 
@@ -525,7 +525,7 @@ namespace Mono
             // built up by frame-rate movement.
             _inTurn = false;
             _currentCellPos = _targetCellPos;
-            follwPos = transform.position = _targetWorldPos;
+            followPos = transform.position = _targetWorldPos;
 
             _transitionCellPos = new Vector3Int(999, 999, 999);
             // Only a hard stop (wall hit, death, respawn, destroy) clears the trail and queue. The
@@ -564,7 +564,7 @@ namespace Mono
         /// <returns></returns>
         public List<InputDirection> CloseBarrierDirection()
         {
-            List<InputDirection> tempInputArray = new List<InputDirection>();
+            List<InputDirection> barrierDirections = new List<InputDirection>();
 
             // Loop indices 0 to 3 are cast to InputDirection, which assumes the four directions
             // are the values 0 to 3.
@@ -575,31 +575,31 @@ namespace Mono
                     case InputDirection.Up:
                         if (GamePlayComponent.Instance.rectMapComponent.IsBarrier(currentCellPos + Vector3Int.up))
                         {
-                            tempInputArray.Add(InputDirection.Up);
+                            barrierDirections.Add(InputDirection.Up);
                         }
                         break;
                     case InputDirection.Down:
                         if (GamePlayComponent.Instance.rectMapComponent.IsBarrier(currentCellPos + Vector3Int.down))
                         {
-                            tempInputArray.Add(InputDirection.Down);
+                            barrierDirections.Add(InputDirection.Down);
                         }
                         break;
                     case InputDirection.Left:
                         if (GamePlayComponent.Instance.rectMapComponent.IsBarrier(currentCellPos + Vector3Int.left))
                         {
-                            tempInputArray.Add(InputDirection.Left);
+                            barrierDirections.Add(InputDirection.Left);
                         }
                         break;
                     case InputDirection.Right:
                         if (GamePlayComponent.Instance.rectMapComponent.IsBarrier(currentCellPos + Vector3Int.right))
                         {
-                            tempInputArray.Add(InputDirection.Right);
+                            barrierDirections.Add(InputDirection.Right);
                         }
                         break;
                 }
             }
 
-            return tempInputArray;
+            return barrierDirections;
         }
 
         /// <summary>
@@ -649,7 +649,7 @@ namespace Mono
         /// <returns></returns>
         public List<EdgeDirection> CloseEdgeDirection(int length = 2)
         {
-            List<EdgeDirection> tempInputArray = new List<EdgeDirection>();
+            List<EdgeDirection> edgeDirections = new List<EdgeDirection>();
 
             if (!_inTurn)
             {
@@ -658,12 +658,12 @@ namespace Mono
                     int dis = GetEdgeDis(_currentCellPos, (InputDirection)i);
                     if (dis <= length)
                     {
-                        tempInputArray.Add(new EdgeDirection { inputDirection = (InputDirection)i, length = dis });
+                        edgeDirections.Add(new EdgeDirection { inputDirection = (InputDirection)i, length = dis });
                     }
                 }
             }
 
-            return tempInputArray;
+            return edgeDirections;
         }
 
         /// <summary>
@@ -753,10 +753,10 @@ namespace Mono
 
                     // This assumes the four directions are cyclic values 0 to 3. A difference of 2
                     // means a reversal, and 1 or 3 means a quarter turn.
-                    short value = (short)Mathf.Abs((int)inputDirection - (int)lastInputDir);
+                    short quarterTurns = (short)Mathf.Abs((int)inputDirection - (int)lastInputDir);
                     int turn;
 
-                    if (value == 2)
+                    if (quarterTurns == 2)
                     {
                         turn = clockwise;
                     }
@@ -764,32 +764,32 @@ namespace Mono
                     {
                         turn = (int)inputDirection > (int)lastInputDir ? 1 : -1;
                         // A difference of 3 is really one step the other way round the circle.
-                        // Example: last = 0, new = 3 gives value 1 and turn = -1, and temp = -1
+                        // Example: last = 0, new = 3 gives quarterTurns 1 and turn = -1, and nextDir = -1
                         // wraps to 3.
-                        if (value > 2)
+                        if (quarterTurns > 2)
                         {
-                            value = (short)(4 - value);
+                            quarterTurns = (short)(4 - quarterTurns);
                             turn *= -1;
                         }
                     }
 
                     // Intermediate directions are added one by one. A reversal therefore becomes
                     // two quarter turns, in the sense given by clockwise.
-                    for (int i = 1; i <= value; i++)
+                    for (int i = 1; i <= quarterTurns; i++)
                     {
-                        int temp = (int)lastInputDir + i * turn;
+                        int nextDir = (int)lastInputDir + i * turn;
 
-                        if (temp >= 4)
+                        if (nextDir >= 4)
                         {
-                            temp -= 4;
+                            nextDir -= 4;
                         }
 
-                        if (temp < 0)
+                        if (nextDir < 0)
                         {
-                            temp += 4;
+                            nextDir += 4;
                         }
 
-                        _orders.Add(new BehaviorOrder { inputDirection = (InputDirection)temp });
+                        _orders.Add(new BehaviorOrder { inputDirection = (InputDirection)nextDir });
                     }
                 };
             }
@@ -819,34 +819,34 @@ namespace Mono
                 {
                     InputDirection lastInputDir = _orders.Last().inputDirection;
 
-                    short value = (short)Mathf.Abs((int)behaviorOrder.inputDirection - (int)lastInputDir);
+                    short quarterTurns = (short)Mathf.Abs((int)behaviorOrder.inputDirection - (int)lastInputDir);
 
-                    if (value != 2)
+                    if (quarterTurns != 2)
                     {
                         int turn = (int)behaviorOrder.inputDirection > (int)lastInputDir ? 1 : -1;
-                        if (value > 2)
+                        if (quarterTurns > 2)
                         {
-                            value = (short)(4 - value);
+                            quarterTurns = (short)(4 - quarterTurns);
                             turn *= -1;
                         }
-                        for (int i = 1; i <= value; i++)
+                        for (int i = 1; i <= quarterTurns; i++)
                         {
-                            int temp = (int)lastInputDir + i * turn;
+                            int nextDir = (int)lastInputDir + i * turn;
 
-                            if (temp >= 4)
+                            if (nextDir >= 4)
                             {
-                                temp -= 4;
+                                nextDir -= 4;
                             }
 
-                            if (temp < 0)
+                            if (nextDir < 0)
                             {
-                                temp += 4;
+                                nextDir += 4;
                             }
 
-                            _orders.Add(new BehaviorOrder { inputDirection = (InputDirection)temp, turnBeginCellPos = behaviorOrder.turnBeginCellPos, isContinueTurn = behaviorOrder.isContinueTurn });
+                            _orders.Add(new BehaviorOrder { inputDirection = (InputDirection)nextDir, turnBeginCellPos = behaviorOrder.turnBeginCellPos, isContinueTurn = behaviorOrder.isContinueTurn });
                         }
                     }
-                    if (value == 2)
+                    if (quarterTurns == 2)
                     {
                         LogHelper.Error("暂时不允许出现一次转2个方向的情况");
                         return;
@@ -874,35 +874,35 @@ namespace Mono
 
             for (int i = 1; i < path.Count - 1; i++)
             {
-                int aState = 0;
-                int bState = 0;
+                int inAxis = 0;
+                int outAxis = 0;
 
                 // Axis state of a path step: 1 = horizontal (same y), 2 = vertical (same x). A
                 // corner is where the incoming and outgoing states differ.
                 if (path[i - 1].x == path[i].x)
                 {
-                    aState = 2;
+                    inAxis = 2;
                 }
 
                 if (path[i - 1].y == path[i].y)
                 {
-                    aState = 1;
+                    inAxis = 1;
                 }
 
                 if (path[i + 1].x == path[i].x)
                 {
-                    bState = 2;
+                    outAxis = 2;
                 }
 
                 if (path[i + 1].y == path[i].y)
                 {
-                    bState = 1;
+                    outAxis = 1;
                 }
 
-                if (bState != aState)
+                if (outAxis != inAxis)
                 {
                     BehaviorOrder behaviorOrder = new BehaviorOrder();
-                    if (bState == 1)
+                    if (outAxis == 1)
                     {
                         if (path[i + 1].x > path[i].x)
                         {
@@ -913,7 +913,7 @@ namespace Mono
                             behaviorOrder.inputDirection = InputDirection.Left;
                         }
                     }
-                    else if (bState == 2)
+                    else if (outAxis == 2)
                     {
                         if (path[i + 1].y > path[i].y)
                         {
@@ -928,21 +928,21 @@ namespace Mono
                     // If the step before the incoming one was on the same axis, the corner starts
                     // one cell earlier, at path[i - 1]. Otherwise the previous cell was itself a
                     // corner, and this turn is chained from path[i].
-                    int cState = 0;
+                    int prevAxis = 0;
 
                     if (i >= 2)
                     {
                         if (path[i - 2].x == path[i - 1].x)
                         {
-                            cState = 2;
+                            prevAxis = 2;
                         }
 
                         if (path[i - 2].y == path[i - 1].y)
                         {
-                            cState = 1;
+                            prevAxis = 1;
                         }
 
-                        if (cState == aState)
+                        if (prevAxis == inAxis)
                         {
                             behaviorOrder.turnBeginCellPos = path[i - 1];
                         }
@@ -970,20 +970,20 @@ namespace Mono
         /// </summary>
         private void PrepareTurn()
         {
-            bool flag = false;
+            bool canTurn = false;
             if (_orders[1].turnBeginCellPos != Vector3Int.zero)
             {
                 if (_orders[1].turnBeginCellPos == currentCellPos)
                 {
-                    flag = true;
+                    canTurn = true;
                 }
             }
             else
             {
-                flag = true;
+                canTurn = true;
             }
 
-            if (flag)
+            if (canTurn)
             {
                 _inTurn = true;
 
@@ -999,10 +999,10 @@ namespace Mono
                 // The sign of _turn follows the order of the direction values, flipped when the
                 // pair wraps around (difference 3). For example, 3 to 0 turns the same way as 0 to
                 // 1.
-                short value = (short)Mathf.Abs((int)_orders[1].inputDirection - (int)_orders[0].inputDirection);
+                short dirDiff = (short)Mathf.Abs((int)_orders[1].inputDirection - (int)_orders[0].inputDirection);
                 _turn = (int)_orders[1].inputDirection > (int)_orders[0].inputDirection ? 1 : -1;
 
-                if (value > 2)
+                if (dirDiff > 2)
                 {
                     _turn *= -1;
                 }
@@ -1068,44 +1068,44 @@ namespace Mono
         /// </summary>
         private bool IsStop(InputDirection inputDirection, bool isTurn = false)
         {
-            bool flag = false;
+            bool isBlocked = false;
 
-            Vector3Int tempV3int;
+            Vector3Int nextCellPos;
             if (isTurn)
             {
-                tempV3int = RectMapHelper.GetNeighbor(_currentCellPos, inputDirection, _currentInputDir);
+                nextCellPos = RectMapHelper.GetNeighbor(_currentCellPos, inputDirection, _currentInputDir);
             }
             else
             {
-                tempV3int = RectMapHelper.GetNeighbor(_currentCellPos, inputDirection);
+                nextCellPos = RectMapHelper.GetNeighbor(_currentCellPos, inputDirection);
             }
 
             switch (inputDirection)
             {
                 case InputDirection.Up:
                 case InputDirection.Down:
-                    // Any coordinate beyond 100 counts as blocked, on top of barrier cells.
-                    if (Mathf.Abs(tempV3int.y) > 100)
+                    // Any coordinate beyond the map's half-width counts as blocked, on top of barrier cells.
+                    if (Mathf.Abs(nextCellPos.y) > RectMapComponent.length)
                     {
-                        flag = true;
+                        isBlocked = true;
                     }
                     break;
                 case InputDirection.Right:
                 case InputDirection.Left:
-                    if (Mathf.Abs(tempV3int.x) > 100)
+                    if (Mathf.Abs(nextCellPos.x) > RectMapComponent.length)
                     {
-                        flag = true;
+                        isBlocked = true;
                     }
                     break;
                 default:
                     break;
             }
 
-            if (GamePlayComponent.Instance.rectMapComponent.IsBarrier(tempV3int))
+            if (GamePlayComponent.Instance.rectMapComponent.IsBarrier(nextCellPos))
             {
-                flag = true;
+                isBlocked = true;
             }
-            return flag;
+            return isBlocked;
         }
 
         #endregion
@@ -1115,25 +1115,25 @@ namespace Mono
 
         public void BeShooting(BulletComponent bulletComponent)
         {
-            if (_beHitTRoleComponents == null)
+            if (_beHitRoleComponents == null)
             {
-                _beHitTRoleComponents = new List<RoleComponent>();
+                _beHitRoleComponents = new List<RoleComponent>();
             }
 
             // Attackers that are gone, dead or disposed are removed. i is stepped back after each
             // removal so the element that moves into the slot is not skipped.
-            for (int i = 0; i < _beHitTRoleComponents.Count; i++)
+            for (int i = 0; i < _beHitRoleComponents.Count; i++)
             {
-                if (_beHitTRoleComponents[i] == null || !_beHitTRoleComponents[i].roleInfo.isAlive || _beHitTRoleComponents[i].IsDisposed)
+                if (_beHitRoleComponents[i] == null || !_beHitRoleComponents[i].roleInfo.isAlive || _beHitRoleComponents[i].IsDisposed)
                 {
-                    _beHitTRoleComponents.RemoveAt(i);
+                    _beHitRoleComponents.RemoveAt(i);
                     i--;
                 }
             }
 
-            if (!_beHitTRoleComponents.Contains(bulletComponent.belongsTo))
+            if (!_beHitRoleComponents.Contains(bulletComponent.belongsTo))
             {
-                _beHitTRoleComponents.Add(bulletComponent.belongsTo);
+                _beHitRoleComponents.Add(bulletComponent.belongsTo);
             }
 
             // Health is the trail's lifetime, so damage shortens the trail. Death is checked after
@@ -1252,12 +1252,11 @@ namespace Mono
                             source.AddKillCount(this);
                             // The killed role leaves an energy prop in its cell, and the killer is
                             // sent to pick it up.
-                            var item = await GamePlayComponent.Instance.GenerateAddEnergyProp(_currentCellPos);
-                            source.nextPropTarget = item;
+                            source.nextPropTarget = await GamePlayComponent.Instance.GenerateAddEnergyProp(_currentCellPos);
 
-                            (await UIManager.Instance.LoadingAndOpen<BeKilledComponent>(false, WindowAnimationType.Scale)).InitWithData(_roleInfo, source.roleInfo, (b) =>
+                            (await UIManager.Instance.LoadingAndOpen<BeKilledComponent>(false, WindowAnimationType.Scale)).InitWithData(_roleInfo, source.roleInfo, (revive) =>
                             {
-                                if (b)
+                                if (revive)
                                 {
                                     Resurrection(GamePlayComponent.Instance.gamePlayModel);
                                 }
@@ -1290,8 +1289,7 @@ namespace Mono
                     if (source != null)
                     {
                         source.AddKillCount(this);
-                        var item = await GamePlayComponent.Instance.GenerateAddEnergyProp(_currentCellPos);
-                        source.nextPropTarget = item;
+                        source.nextPropTarget = await GamePlayComponent.Instance.GenerateAddEnergyProp(_currentCellPos);
                     }
 
                     Death();

@@ -62,13 +62,13 @@ namespace Mono
             var timeRange = (ConfigComponent.Instance.constantConfig.maxTrailTime - ConfigComponent.Instance.constantConfig.minTrailTime);
             
             //宽度范围
-            var waitRange = (ConfigComponent.Instance.constantConfig.maxTrialWidth  - ConfigComponent.Instance.constantConfig.minTrialWidth);
+            var widthRange = (ConfigComponent.Instance.constantConfig.maxTrialWidth  - ConfigComponent.Instance.constantConfig.minTrialWidth);
             
             //当前范围
-            var currentRange = ((_trailRenderer.time - ConfigComponent.Instance.constantConfig.minTrailTime) / timeRange) * waitRange;
+            var extraWidth = ((_trailRenderer.time - ConfigComponent.Instance.constantConfig.minTrailTime) / timeRange) * widthRange;
             
             // Start and end widths are kept equal, so the trail has one constant width.
-            _trailRenderer.startWidth = _trailRenderer.endWidth = ConfigComponent.Instance.constantConfig.minTrialWidth + currentRange;
+            _trailRenderer.startWidth = _trailRenderer.endWidth = ConfigComponent.Instance.constantConfig.minTrialWidth + extraWidth;
         }
 
         /// <summary>

@@ -148,8 +148,8 @@ public class MatchTests
         }
         Assert.False(near.roleInfo.isAlive);
         Assert.True(nearTrail < 1);
-        Assert.Contains(Player, near.beHitTRoleComponents);
-        Assert.DoesNotContain(Player, far.beHitTRoleComponents);
+        Assert.Contains(Player, near.beHitRoleComponents);
+        Assert.DoesNotContain(Player, far.beHitRoleComponents);
         Assert.Equal(1, Player.roleInfo.killCount);
         // Shots of both rivals may land on the killer in the frame of the kill.
         Assert.InRange(gained, ConfigComponent.Instance.constantConfig.killAddTime - 2 * ConfigComponent.Instance.constantConfig.baseAttack - 0.001f, ConfigComponent.Instance.constantConfig.killAddTime + 0.001f);

@@ -13,7 +13,7 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         /// <summary>
         /// Task that switches the current role target to the first other role in
-        /// beHitTRoleComponents within the warning radius.
+        /// beHitRoleComponents within the warning radius.
         /// </summary>
         public override void OnStart()
         {
@@ -25,8 +25,8 @@ namespace BehaviorDesigner.Runtime.Tasks
         {
             if (!_roleComponent.IsStop())
             {
-                // Order follows beHitTRoleComponents; the first match wins, not the nearest.
-                foreach (RoleComponent roleComponent in _roleComponent.beHitTRoleComponents)
+                // Order follows beHitRoleComponents; the first match wins, not the nearest.
+                foreach (RoleComponent roleComponent in _roleComponent.beHitRoleComponents)
                 {
                     if (roleComponent != _roleComponent &&
                         Vector3.Distance(roleComponent.transform.localPosition, _roleComponent.transform.localPosition) <

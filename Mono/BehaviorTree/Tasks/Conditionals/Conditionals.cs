@@ -37,8 +37,8 @@ namespace Mono.BehaviorTree.Tasks.Conditionals
 
         public override TaskStatus OnUpdate()
         {
-            // Succeeds while any attacker is recorded in beHitTRoleComponents.
-            if (_roleComponent.beHitTRoleComponents.Count>0)
+            // Succeeds while any attacker is recorded in beHitRoleComponents.
+            if (_roleComponent.beHitRoleComponents.Count>0)
             {
                 return TaskStatus.Success;
             }
