@@ -5,27 +5,27 @@ using UnityEngine;
 public class TriggerHeadMono : MonoBehaviour
 {
     public RoleComponent roleComponent;
-    private TriggerMono _triggerMono;
+    private TriggerMono _otherTrigger;
 
     private void OnTriggerEnter2D(Collider2D other)
     {
         // Cleared first so a failed lookup never leaves the previous contact's trigger behind.
-        _triggerMono = null;
+        _otherTrigger = null;
         if (other.GetComponent<TriggerMono>() != null)
         {
-            _triggerMono = other.GetComponent<TriggerMono>();
-            switch (_triggerMono.triggerType)
+            _otherTrigger = other.GetComponent<TriggerMono>();
+            switch (_otherTrigger.triggerType)
             {
                 case TriggerType.Barrier:
                     break;
                 case TriggerType.Bullet:
                     // A role's own bullets are ignored, so it cannot hit itself.
-                    if (_triggerMono.roleComponent == roleComponent)
+                    if (_otherTrigger.roleComponent == roleComponent)
                     {
                         break;
                     }
                     LogHelper.Log("被击中");
-                    var bulletComponent = _triggerMono.self as BulletComponent;
+                    var bulletComponent = _otherTrigger.self as BulletComponent;
                     if (bulletComponent != null)
                     {
                         Game.Instance.root.GetComponent<ParticleComponent>().Play("Blood","Blood",Define.effect, bulletComponent.transform.position);
@@ -38,7 +38,7 @@ public class TriggerHeadMono : MonoBehaviour
                 case TriggerType.Prop:
                     // A TriggerMono marked Prop whose self is not a PropComponent reaches Eat as
                     // null.
-                    roleComponent.Eat(_triggerMono.self as PropComponent);
+                    roleComponent.Eat(_otherTrigger.self as PropComponent);
                     break;
             }
 

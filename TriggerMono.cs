@@ -7,19 +7,19 @@ public class TriggerMono : MonoBehaviour
     public TriggerType triggerType;
     public Unit self;
     public RoleComponent roleComponent;
-    private TriggerMono _triggerMono;
+    private TriggerMono _otherTrigger;
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        _triggerMono = null;
+        _otherTrigger = null;
         if (other.GetComponent<TriggerMono>() != null)
         {
-            _triggerMono = other.GetComponent<TriggerMono>();
+            _otherTrigger = other.GetComponent<TriggerMono>();
             // Only bullets hitting barriers are handled here; every other TriggerMono pairing is
             // left to TriggerHeadMono or ignored.
-            if (_triggerMono.triggerType == TriggerType.Bullet && triggerType == TriggerType.Barrier)
+            if (_otherTrigger.triggerType == TriggerType.Bullet && triggerType == TriggerType.Barrier)
             {
-                var bulletComponent = _triggerMono.self as BulletComponent;
+                var bulletComponent = _otherTrigger.self as BulletComponent;
                 // Barriers that are not breakable props leave the bullet untouched.
                 if (self is BrokenPropComponent)
                 {

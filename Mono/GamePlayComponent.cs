@@ -204,15 +204,15 @@ namespace Mono
             // dies; after 10 to 20 checks a new role is chosen.
             if (_allRoleComponents.Count > 0)
             {
-                RoleComponent temp =
+                RoleComponent target =
                     _allRoleComponents[RandomHelper.RandomInt(0, _allRoleComponents.Count)];
                 CameraComponent.Instance.SetFOV(ConfigComponent.Instance.constantConfig.FOV);
-                CameraComponent.Instance.LookFront(temp.transform, originAIOffset);
-                long randomPlayTime = RandomHelper.RandomInt(10000, 20000);
+                CameraComponent.Instance.LookFront(target.transform, originAIOffset);
+                int randomPlayTime = RandomHelper.RandomInt(10000, 20000);
                 _randomTargetTimerEntity = TimerComponent.Instance.AddTimer(1000, () => { CameraFollowAI(); },
-                    (int)(randomPlayTime / 1000), () =>
+                    randomPlayTime / 1000, () =>
                     {
-                        if (temp.roleInfo.isAlive == false || temp.IsDisposed)
+                        if (target.roleInfo.isAlive == false || target.IsDisposed)
                         {
                             CameraFollowAI();
                         }
@@ -312,19 +312,19 @@ namespace Mono
         {
             while (_allRoleComponents.Count > 1)
             {
-                RoleComponent findTemp = _allRoleComponents[0];
+                RoleComponent fewestKills = _allRoleComponents[0];
                 foreach (var item in _allRoleComponents)
                 {
-                    if (item != findTemp && item.roleInfo.killCount < findTemp.roleInfo.killCount)
+                    if (item != fewestKills && item.roleInfo.killCount < fewestKills.roleInfo.killCount)
                     {
-                        findTemp = item;
+                        fewestKills = item;
                     }
                 }
 
-                findTemp.AddRank();
-                _roleInfos.Add(findTemp.roleInfo);
+                fewestKills.AddRank();
+                _roleInfos.Add(fewestKills.roleInfo);
                 EventManager.Instance.Dispatch(CustomEventType.RefreshPlayersInfo);
-                _allRoleComponents.Remove(findTemp);
+                _allRoleComponents.Remove(fewestKills);
             }
         }
 
@@ -375,12 +375,12 @@ namespace Mono
                     var cellPos = GetBornPoint();
                     if (!_rectMapComponent.IsBarrier(cellPos))
                     {
-                        var temp = await ComponentHelper.Fetch<PropComponent, int, Vector3>(
+                        var prop = await ComponentHelper.Fetch<PropComponent, int, Vector3>(
                             DropHelper.Drop(1),
                             _rectMapComponent.CellToWorld(cellPos) + _rectMapComponent.offset,
                             Game.Instance.root,
                             Define.root);
-                        _allPropComponents.Add(temp);
+                        _allPropComponents.Add(prop);
                     }
                 }
 

@@ -35,7 +35,7 @@ namespace Mono
 
             var current = origin;
 
-            var find = false;
+            var found = false;
             
             // The search runs on a thread-pool thread and must not touch Unity objects; it only
             // reads tile data.
@@ -43,7 +43,7 @@ namespace Mono
             {
                 searchList.Add(current);
 
-                while (!find)
+                while (!found)
                 {
                     searchList.Remove(current);
                     // The expanded tile is closed so it is never revisited.
@@ -61,7 +61,7 @@ namespace Mono
                                 // target is ever added to the open list.
                                 if (rt == target)
                                 {
-                                    find = true;
+                                    found = true;
                                     rt.parent = current;
                                     break; 
                                 }
@@ -89,7 +89,7 @@ namespace Mono
                         }
                     }
                     
-                    // When the open list runs dry, no path exists; find stays false and an empty
+                    // When the open list runs dry, no path exists; found stays false and an empty
                     // route is returned.
                     if (searchList.Count <= 0)
                     {
@@ -110,7 +110,7 @@ namespace Mono
                 } 
             });
 
-            if (find)
+            if (found)
             {
                 var next = target;
 

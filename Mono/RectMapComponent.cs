@@ -17,12 +17,12 @@ namespace Mono
         public int currentLength = length;
         private float _gameTime;
         private float _currentGameTime;
-        private float _per;
+        private float _shrinkInterval;
         private float _countTime;
         /// <summary>
         /// Number of shrink steps the game time is spread over, 90 here.
         /// </summary>
-        private int _reduceRadius = length - 10;
+        private int _shrinkSteps = length - 10;
         private Grid _grid;
         public Grid grid => _grid;
         private Tilemap _tilemapA;
@@ -31,7 +31,7 @@ namespace Mono
         private Tilemap _tilemapC;
         private Dictionary<Vector3Int, bool> _barrierDictionary;
         private List<BrokenPropComponent> _brokenPropComponents;
-        private SortedDictionary<int, List<Vector3Int>> _sortedDictionary;
+        private SortedDictionary<int, List<Vector3Int>> _rings;
         private Tile _sand;
         public float currentGameTime => _currentGameTime;
         private List<Tile> _barriers;
@@ -46,7 +46,7 @@ namespace Mono
         {
             Awake(transform);
             _barrierDictionary = new Dictionary<Vector3Int, bool>();
-            _sortedDictionary = new SortedDictionary<int, List<Vector3Int>>();
+            _rings = new SortedDictionary<int, List<Vector3Int>>();
             _brokenPropComponents = new List<BrokenPropComponent>();
             _grid = transform.Find("Grid").GetComponent<Grid>();
             _offset = new Vector3(_grid.cellSize.x / 2, _grid.cellSize.y / 2, 0);
@@ -55,11 +55,10 @@ namespace Mono
             _tilemapC = _grid.transform.Find("TilemapC").GetComponent<Tilemap>();
             _currentGameTime = _gameTime = gameTime;
             // Seconds between shrink steps, e.g. 180 s of game time gives 180 / 90 = 2 s per step.
-            _per = _gameTime / _reduceRadius;
-            currentLength = 100;
+            _shrinkInterval = _gameTime / _shrinkSteps;
+            currentLength = length;
             await ResourcesComponent.Instance.LoadBundleAsync("sand");
-            UnityEngine.Object prefab = ResourcesComponent.Instance.GetAsset("sand", "sand");
-            _sand = prefab as Tile;
+            _sand = ResourcesComponent.Instance.GetAsset("sand", "sand") as Tile;
 
             // Builds the ring lists once; StartGame reuses them for every round.
             SortLayer();
@@ -74,8 +73,8 @@ namespace Mono
             Clear();
             _countTime = 0;
             _currentGameTime = _gameTime;
-            _per = _gameTime / _reduceRadius;
-            currentLength = 100;
+            _shrinkInterval = _gameTime / _shrinkSteps;
+            currentLength = length;
             // Static obstacles go in first so dynamic ones, placed afterwards, skip their occupied
             // cells.
             await GenerateStaticBarrier();
@@ -103,9 +102,9 @@ namespace Mono
                 }
                 // Subtracting the interval instead of resetting keeps the leftover time, so steps
                 // don't drift.
-                if (_countTime >= _per)
+                if (_countTime >= _shrinkInterval)
                 {
-                    _countTime -= _per;
+                    _countTime -= _shrinkInterval;
                     // Timeout is only checked on a shrink step, so it can fire up to one interval
                     // after the time reaches zero.
                     if (_currentGameTime < 0)
@@ -157,8 +156,7 @@ namespace Mono
                 await CTaskHelper.WaitAll(tasks.List);
                 for (int i = 0; i < 2; i++)
                 {
-                    UnityEngine.Object prefab = ResourcesComponent.Instance.GetAsset($"barrier_0{i + 1}", $"barrier_0{i + 1}");
-                    _barriers.Add(prefab as Tile);
+                    _barriers.Add(ResourcesComponent.Instance.GetAsset($"barrier_0{i + 1}", $"barrier_0{i + 1}") as Tile);
                 }
             }
 
@@ -172,18 +170,18 @@ namespace Mono
                 int id = RandomHelper.RandomInt(0, 2);
                 // 1 places a single-cell obstacle; 2 places one drawn at 3x scale that also blocks
                 // its neighbour cells.
-                int otherType = RandomHelper.RandomInt(1, 3);
+                int sizeType = RandomHelper.RandomInt(1, 3);
                 Vector3Int mCellPos = new Vector3Int(x, y, 0);
-                bool isBreak = false;
-                if (_barrierDictionary.ContainsKey(mCellPos)) { isBreak = true; }
-                if (otherType == 2)
+                bool isOccupied = false;
+                if (_barrierDictionary.ContainsKey(mCellPos)) { isOccupied = true; }
+                if (sizeType == 2)
                 {
                     foreach (var item in RectMapHelper.GetNeighbors(mCellPos))
                     {
-                        if (_barrierDictionary.ContainsKey(item)) { isBreak = true; }
+                        if (_barrierDictionary.ContainsKey(item)) { isOccupied = true; }
                     }
                 }
-                if (!isBreak)
+                if (!isOccupied)
                 {
                     _tilemapB.SetTile(mCellPos, _barriers[id]);
                     if (_barrierDictionary.ContainsKey(mCellPos) == false)
@@ -191,11 +189,11 @@ namespace Mono
                         _barrierDictionary.Add(mCellPos, true);
                     }
 
-                    if (otherType == 1)
+                    if (sizeType == 1)
                     {
                         _tilemapB.SetTransformMatrix(mCellPos, _scale1);
                     }
-                    else if (otherType == 2)
+                    else if (sizeType == 2)
                     {
                         _tilemapB.SetTransformMatrix(mCellPos, _scale3);
                         foreach (var item in RectMapHelper.GetNeighbors(mCellPos))
@@ -223,31 +221,31 @@ namespace Mono
                     int x = RandomHelper.RandomInt(-currentLength + 10, currentLength - 10);
                     int y = RandomHelper.RandomInt(-currentLength + 10, currentLength - 10);
                     Vector3Int mCellPos = new Vector3Int(x, y, 0);
-                    int otherType = RandomHelper.RandomInt(1, 3);
-                    bool isBreak = false;
-                    if (_barrierDictionary.ContainsKey(mCellPos)) { isBreak = true; }
-                    if (otherType == 2)
+                    int sizeType = RandomHelper.RandomInt(1, 3);
+                    bool isOccupied = false;
+                    if (_barrierDictionary.ContainsKey(mCellPos)) { isOccupied = true; }
+                    if (sizeType == 2)
                     {
                         foreach (var item in RectMapHelper.GetNeighbors(mCellPos))
                         {
-                            if (_barrierDictionary.ContainsKey(item)) { isBreak = true; }
+                            if (_barrierDictionary.ContainsKey(item)) { isOccupied = true; }
                         }
                     }
-                    if (!isBreak)
+                    if (!isOccupied)
                     {
                         // Drops for every placed obstacle are rolled now and passed to the
                         // obstacle that will carry them.
                         int itemConfigId = DropHelper.Drop(4);
-                        bool flag = false;
+                        bool stillOccupied = false;
                         if (!_barrierDictionary.ContainsKey(mCellPos))
                         {
-                            if (otherType == 2)
+                            if (sizeType == 2)
                             {
                                 foreach (Vector3Int item in RectMapHelper.GetNeighbors(mCellPos))
                                 {
                                     if (_barrierDictionary.ContainsKey(item))
                                     {
-                                        flag = true;
+                                        stillOccupied = true;
                                         break;
                                     }
                                 }
@@ -255,15 +253,15 @@ namespace Mono
                         }
                         else
                         {
-                            flag = true;
+                            stillOccupied = true;
                         }
-                        if (!flag)
+                        if (!stillOccupied)
                         {
                             if (_barrierDictionary.ContainsKey(mCellPos) == false)
                             {
                                 _barrierDictionary.Add(mCellPos, true);
                             }
-                            if (otherType == 2)
+                            if (sizeType == 2)
                             {
                                 foreach (Vector3Int item in RectMapHelper.GetNeighbors(mCellPos))
                                 {
@@ -273,7 +271,7 @@ namespace Mono
                                     }
                                 }
                             }
-                            if (otherType == 1)
+                            if (sizeType == 1)
                             {
                                 CTask<BrokenPropComponent> task = ComponentHelper.Fetch<BrokenPropComponent, int, Vector3, Vector3>(itemConfigId, CellToWorld(mCellPos) + _offset, Vector3.one, this, transform);
                                 tasks.List.Add(task);
@@ -300,8 +298,7 @@ namespace Mono
         /// </summary>
         public void DelBarrier(Vector3 worldPos, bool isNeighbor = false)
         {
-            Vector3Int cellPos = WorldToCell(worldPos);
-            DelBarrier(cellPos, isNeighbor);
+            DelBarrier(WorldToCell(worldPos), isNeighbor);
            
         }
 
@@ -312,7 +309,7 @@ namespace Mono
         /// </summary>
         public void DelBarrier(Vector3Int pos, bool isNeighbor)
         {
-            bool isShow = false;
+            bool removed = false;
             if (isNeighbor)
             {
                 foreach (Vector3Int item in RectMapHelper.GetNeighbors(pos))
@@ -327,10 +324,10 @@ namespace Mono
             {
                 if (_barrierDictionary.ContainsKey(pos))
                 {
-                    isShow = true;
+                    removed = true;
                     _barrierDictionary.Remove(pos);
                 }
-                if (isShow == false) { LogHelper.Log("不存在"); }
+                if (removed == false) { LogHelper.Log("不存在"); }
             }
 
         }
@@ -346,7 +343,7 @@ namespace Mono
         /// </summary>
         private List<Vector3Int> GetOuterMostLayer()
         {
-            return _sortedDictionary[currentLength];
+            return _rings[currentLength];
         }
 
 
@@ -363,21 +360,21 @@ namespace Mono
                     Vector3Int mCellPos = new Vector3Int(i, j, 0);
                     if (Mathf.Abs(mCellPos.x) > Mathf.Abs(mCellPos.y))
                     {
-                        if (_sortedDictionary.TryGetValue(Mathf.Abs(mCellPos.x), out List<Vector3Int> tempList1) == false)
+                        if (_rings.TryGetValue(Mathf.Abs(mCellPos.x), out List<Vector3Int> ring) == false)
                         {
-                            tempList1 = new List<Vector3Int>();
-                            _sortedDictionary.Add(Mathf.Abs(mCellPos.x), tempList1);
+                            ring = new List<Vector3Int>();
+                            _rings.Add(Mathf.Abs(mCellPos.x), ring);
                         }
-                        tempList1.Add(mCellPos);
+                        ring.Add(mCellPos);
                     }
                     else
                     {
-                        if (_sortedDictionary.TryGetValue(Mathf.Abs(mCellPos.y), out List<Vector3Int> tempList2) == false)
+                        if (_rings.TryGetValue(Mathf.Abs(mCellPos.y), out List<Vector3Int> ring) == false)
                         {
-                            tempList2 = new List<Vector3Int>();
-                            _sortedDictionary.Add(Mathf.Abs(mCellPos.y), tempList2);
+                            ring = new List<Vector3Int>();
+                            _rings.Add(Mathf.Abs(mCellPos.y), ring);
                         }
-                        tempList2.Add(mCellPos);
+                        ring.Add(mCellPos);
                     }
                 }
             }
@@ -445,7 +442,7 @@ namespace Mono
             }
             _brokenPropComponents.Clear();
             // Removes sand from every ring cell so the edge starts at full size again.
-            foreach (var itemList in _sortedDictionary)
+            foreach (var itemList in _rings)
             {
                 foreach (var item in itemList.Value)
                 {

@@ -28,7 +28,7 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         public override TaskStatus OnUpdate()
         {
-            Vector3Int temp;
+            Vector3Int cell;
             // A null target clears the flag and fails; a disposed one counts as success because
             // the chase ended.
             if (_roleComponent.currentRoleTarget == null)
@@ -72,11 +72,11 @@ namespace BehaviorDesigner.Runtime.Tasks
                 // Cells between the role and the start cell, passed to Pathfinding as the last
                 // argument.
                 var near = new List<Vector3Int>();
-                temp = _roleComponent.currentCellPos;
-                while (temp != start)
+                cell = _roleComponent.currentCellPos;
+                while (cell != start)
                 {
-                    near.Add(temp);
-                    temp = RectMapHelper.GetNeighbor(temp,
+                    near.Add(cell);
+                    cell = RectMapHelper.GetNeighbor(cell,
                         _roleComponent.currentInputDir, 1);
                 }
                 
@@ -90,42 +90,42 @@ namespace BehaviorDesigner.Runtime.Tasks
                             if (list.Count > 0)
                             {
                                 _path.Clear();
-                                bool b = false;
-                                temp = _roleComponent.currentCellPos;
+                                bool isStraightAhead = false;
+                                cell = _roleComponent.currentCellPos;
                                 // The path is kept only if its first cell lies straight ahead in
                                 // the facing direction, so the role never has to reverse; e.g. at
                                 // (2,5) facing Up with list[0] at (2,8).
-                                if (temp.x == list[0].x)
+                                if (cell.x == list[0].x)
                                 {
-                                    if (temp.y < list[0].y && _roleComponent.currentInputDir == InputDirection.Up)
+                                    if (cell.y < list[0].y && _roleComponent.currentInputDir == InputDirection.Up)
                                     {
-                                        b = true;
+                                        isStraightAhead = true;
                                     }
-                                    else if (temp.y > list[0].y && _roleComponent.currentInputDir == InputDirection.Down)
+                                    else if (cell.y > list[0].y && _roleComponent.currentInputDir == InputDirection.Down)
                                     {
-                                        b = true;
+                                        isStraightAhead = true;
                                     }
                                 }
-                                else if (temp.y == list[0].y)
+                                else if (cell.y == list[0].y)
                                 {
-                                    if (temp.x > list[0].x && _roleComponent.currentInputDir == InputDirection.Left)
+                                    if (cell.x > list[0].x && _roleComponent.currentInputDir == InputDirection.Left)
                                     {
-                                        b = true;
+                                        isStraightAhead = true;
                                     }
-                                    else if (temp.x < list[0].x && _roleComponent.currentInputDir == InputDirection.Right)
+                                    else if (cell.x < list[0].x && _roleComponent.currentInputDir == InputDirection.Right)
                                     {
-                                        b = true;
+                                        isStraightAhead = true;
                                     }
                                 }
 
-                                if (b)
+                                if (isStraightAhead)
                                 {
                                     // Fills the straight cells from the current cell up to list[0]
                                     // so the order has no gap.
-                                    while (temp != list[0])
+                                    while (cell != list[0])
                                     {
-                                        _path.Add(temp);
-                                        temp = RectMapHelper.GetNeighbor(temp,
+                                        _path.Add(cell);
+                                        cell = RectMapHelper.GetNeighbor(cell,
                                                 _roleComponent.currentInputDir, 1);
                                     }
                                     _path.AddRange(list);

@@ -30,7 +30,7 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         public override TaskStatus OnUpdate()
         {
-            Vector3Int temp;
+            Vector3Int cell;
             if (_roleComponent.currentPropTarget == null)
             {
                 sharedRoleComponent.inSeekingProp = false;
@@ -70,11 +70,11 @@ namespace BehaviorDesigner.Runtime.Tasks
                     _roleComponent.currentInputDir, 3);
                 
                 var near = new List<Vector3Int>();
-                temp = _roleComponent.currentCellPos;
-                while (temp != start)
+                cell = _roleComponent.currentCellPos;
+                while (cell != start)
                 {
-                    near.Add(temp);
-                    temp = RectMapHelper.GetNeighbor(temp,
+                    near.Add(cell);
+                    cell = RectMapHelper.GetNeighbor(cell,
                         _roleComponent.currentInputDir, 1);
                 }
                 
@@ -85,39 +85,39 @@ namespace BehaviorDesigner.Runtime.Tasks
                             if (list.Count > 0)
                             {
                                 _path.Clear();
-                                bool b = false;
-                                temp = _roleComponent.currentCellPos;
+                                bool isStraightAhead = false;
+                                cell = _roleComponent.currentCellPos;
                                 // Accepts only a first path cell straight ahead in the facing
                                 // direction; otherwise the target is dropped.
-                                if (temp.x == list[0].x)
+                                if (cell.x == list[0].x)
                                 {
-                                    if (temp.y < list[0].y && _roleComponent.currentInputDir == InputDirection.Up)
+                                    if (cell.y < list[0].y && _roleComponent.currentInputDir == InputDirection.Up)
                                     {
-                                        b = true;
+                                        isStraightAhead = true;
                                     }
-                                    else if (temp.y > list[0].y && _roleComponent.currentInputDir == InputDirection.Down)
+                                    else if (cell.y > list[0].y && _roleComponent.currentInputDir == InputDirection.Down)
                                     {
-                                        b = true;
+                                        isStraightAhead = true;
                                     }
                                 }
-                                else if (temp.y == list[0].y)
+                                else if (cell.y == list[0].y)
                                 {
-                                    if (temp.x > list[0].x && _roleComponent.currentInputDir == InputDirection.Left)
+                                    if (cell.x > list[0].x && _roleComponent.currentInputDir == InputDirection.Left)
                                     {
-                                        b = true;
+                                        isStraightAhead = true;
                                     }
-                                    else if (temp.x < list[0].x && _roleComponent.currentInputDir == InputDirection.Right)
+                                    else if (cell.x < list[0].x && _roleComponent.currentInputDir == InputDirection.Right)
                                     {
-                                        b = true;
+                                        isStraightAhead = true;
                                     }
                                 }
 
-                                if (b)
+                                if (isStraightAhead)
                                 {
-                                    while (temp != list[0])
+                                    while (cell != list[0])
                                     {
-                                        _path.Add(temp);
-                                        temp = RectMapHelper.GetNeighbor(temp,
+                                        _path.Add(cell);
+                                        cell = RectMapHelper.GetNeighbor(cell,
                                             _roleComponent.currentInputDir, 1);
                                     }
                                     _path.AddRange(list);

@@ -28,12 +28,12 @@ namespace BehaviorDesigner.Runtime.Tasks
             _time -= BehaviorManager.instance.UpdateIntervalSeconds;
             if (_time <= 0 && !sharedRoleComponent.InSeeking)
             {
-                // Next move after 0 to 3 seconds; the length level is 1 or -1 at even odds.
+                // Next move after 0 to 3 seconds; the clockwise sign is 1 or -1 at even odds.
                 _time = RandomHelper.RandomFloat(0f, 3f);
-                var lengthLevel = RandomHelper.RandomInt(0, 2) == 0 ? 1 : -1;
+                var clockwise = RandomHelper.RandomInt(0, 2) == 0 ? 1 : -1;
                 // Draws a random direction index from 0 to 3 and casts it to InputDirection.
                 _roleComponent.AddOrder((InputDirection)RandomHelper.RandomInt(0, 4),
-                            lengthLevel);
+                            clockwise);
             }
 
             return TaskStatus.Running;

@@ -52,13 +52,13 @@ namespace BehaviorDesigner.Runtime.Tasks
                 {
                     for (int i = 0; i < 4; i++)
                     {
-                        var arg = (InputDirection)i;
+                        var direction = (InputDirection)i;
                         // Takes the first direction that is neither blocked nor the current one;
                         // if all are ruled out, no order is added.
-                        if (!_inputDirections.Contains(arg)
-                            && _roleComponent.currentInputDir != arg)
+                        if (!_inputDirections.Contains(direction)
+                            && _roleComponent.currentInputDir != direction)
                         {
-                            _roleComponent.AddOrder(arg,
+                            _roleComponent.AddOrder(direction,
                                 RandomHelper.RandomInt(0, 2) == 0 ? 1 : -1);
                             break;
                         }
@@ -68,11 +68,11 @@ namespace BehaviorDesigner.Runtime.Tasks
                 {
                     for (int i = 3; i >= 0; i--)
                     {
-                        var arg = (InputDirection)i;
-                        if (!_inputDirections.Contains(arg)
-                            && _roleComponent.currentInputDir != arg)
+                        var direction = (InputDirection)i;
+                        if (!_inputDirections.Contains(direction)
+                            && _roleComponent.currentInputDir != direction)
                         {
-                            _roleComponent.AddOrder(arg,
+                            _roleComponent.AddOrder(direction,
                                 RandomHelper.RandomInt(0, 2) == 0 ? 1 : -1);
                             break;
                         }

@@ -48,11 +48,11 @@ namespace BehaviorDesigner.Runtime.Tasks
                     {
                         for (int i = 0; i < 4; i++)
                         {
-                            var arg = (InputDirection)i;
-                            if (!IsContainDirection(arg)
-                                && _roleComponent.currentInputDir != arg)
+                            var direction = (InputDirection)i;
+                            if (!IsContainDirection(direction)
+                                && _roleComponent.currentInputDir != direction)
                             {
-                                _roleComponent.AddOrder(arg,
+                                _roleComponent.AddOrder(direction,
                                     RandomHelper.RandomInt(0, 2) == 0 ? 1 : -1);
                                 break;
                             }
@@ -62,11 +62,11 @@ namespace BehaviorDesigner.Runtime.Tasks
                     {
                         for (int i = 3; i >= 0; i--)
                         {
-                            var arg = (InputDirection)i;
-                            if (!IsContainDirection(arg)
-                                && _roleComponent.currentInputDir != arg)
+                            var direction = (InputDirection)i;
+                            if (!IsContainDirection(direction)
+                                && _roleComponent.currentInputDir != direction)
                             {
-                                _roleComponent.AddOrder(arg,
+                                _roleComponent.AddOrder(direction,
                                     RandomHelper.RandomInt(0, 2) == 0 ? 1 : -1);
                                 break;
                             }
