@@ -36,14 +36,14 @@ namespace Mono
         }
         
         /// <summary>
-        /// With isOverlay true every placement is requested again even if it already has an ad
+        /// With forceReload true every placement is requested again even if it already has an ad
         /// ready; with false only placements without a ready ad are loaded.
         /// </summary>
-        public void PreLoadRewarded(bool isOverlay)
+        public void PreLoadRewarded(bool forceReload)
         {
             for (int i = 0; i < _placementIds.Length; i++)
             {
-                if (isOverlay)
+                if (forceReload)
                 {
                     ATRewardedVideo.Instance.loadVideoAd(_placementIds[i], new Dictionary<string, string>());
                     continue;

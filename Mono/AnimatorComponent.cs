@@ -42,8 +42,8 @@ namespace Mono
         {
             // Loads a controller and swaps it in before playing, so stateName must exist in the
             // new controller.
-            var go = (RuntimeAnimatorController)await ResourcesHelper.UnityLoadAssetAsync(animatorControllerPath);
-            _animator.runtimeAnimatorController = go;
+            var controller = (RuntimeAnimatorController)await ResourcesHelper.UnityLoadAssetAsync(animatorControllerPath);
+            _animator.runtimeAnimatorController = controller;
             await Play(stateName);
         }
 

@@ -43,7 +43,7 @@ namespace Mono
                 // audioConfig, which frees an effect slot for reuse.
                 if (_musicAudioData.cTask != null || _musicAudioData.callback != null)
                 {
-                    if (TimeHelper.ClientFrame() > _musicAudioData.untillTime)
+                    if (TimeHelper.ClientFrame() > _musicAudioData.untilTime)
                     {
                         // The callback runs before the task result is set.
                         _musicAudioData.callback?.Invoke();
@@ -58,7 +58,7 @@ namespace Mono
                 {
                     if (data.cTask != null || data.callback != null)
                     {
-                        if (TimeHelper.ClientFrame() > data.untillTime)
+                        if (TimeHelper.ClientFrame() > data.untilTime)
                         {
                             data.callback?.Invoke();
                             data.cTask?.SetResult();
@@ -152,8 +152,8 @@ namespace Mono
                 return null;
             }
             AudioData audioData =null;
-            // b stays true only if every slot already holds a clip.
-            bool b = true;
+            // noFreeSlot stays true only if every slot already holds a clip.
+            bool noFreeSlot = true;
             // A slot is free when its audioConfig is null and its audio source is in place. An
             // empty slot gets an audio source here and, being unconfigured, is taken at once by
             // the check below.
@@ -163,17 +163,17 @@ namespace Mono
                 {
                     audioData = _effectAudioDataArray[i] = new AudioData();
                    await audioData.InitAudioSource("AudioSource");
-                    b = false;
+                    noFreeSlot = false;
                 }
                 if (_effectAudioDataArray[i].audioConfig == null && _effectAudioDataArray[i].audioSource != null)
                 {
                     audioData = _effectAudioDataArray[i];
                     await audioData.InitClip(ConfigComponent.Instance.Get<AudioConfig>(_nameToID[clipName]));
-                    b = false;
+                    noFreeSlot = false;
                     break;
                 }
             }
-            if (b)
+            if (noFreeSlot)
             {
                 LogHelper.Log("音效已经到达最大播放数量！,本次播放失败");
                 return null;
@@ -217,7 +217,7 @@ namespace Mono
     {
         public AudioConfig audioConfig;
         public AudioSource audioSource;
-        public long untillTime;
+        public long untilTime;
         public CTask cTask;
         public Action callback;
         public async CTask InitAudioSource(string name)
@@ -240,7 +240,7 @@ namespace Mono
             this.audioSource.loop = config.loop;
             // Finish time is ClientFrame plus config.duration, so a looping clip still completes
             // its task or callback after that duration.
-            this.untillTime= TimeHelper.ClientFrame() + config.duration;
+            this.untilTime= TimeHelper.ClientFrame() + config.duration;
         }
         public void Play()
         {
@@ -256,7 +256,7 @@ namespace Mono
         }
         public void Clean()
         {
-            this.untillTime = 0;
+            this.untilTime = 0;
             this.cTask = null;
             this.callback = null;
             this.audioConfig = null;

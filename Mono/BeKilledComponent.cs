@@ -29,11 +29,11 @@ namespace Mono
         /// Starts a five-second countdown; if the player does not pick the advert, the callback
         /// gets false and the panel closes.
         /// </summary>
-        public void InitWithData(RoleInfo roleInfo, RoleInfo killRoleInfo, Action<bool> callback)
+        public void InitWithData(RoleInfo roleInfo, RoleInfo killerRoleInfo, Action<bool> callback)
         {
             _roleInfo = roleInfo;
             _callback = callback;
-            _nameTextField.text = killRoleInfo.name;
+            _nameTextField.text = killerRoleInfo.name;
             int time = 5;
             _adGButton.GetChild("n5").asTextField.text = LanguageHelper.GetLanguage(1021) + time;
             // Ticks every 1000 ms, five times, lowering the shown number from 5 toward 0 before

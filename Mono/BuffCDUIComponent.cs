@@ -20,14 +20,14 @@ namespace Mono
         public void UpdateBuff()
         {
             Model.Item item = GamePlayComponent.Instance.roleComponent.TempBagComponent.GetItem(2004);
-            float progress = 1;
+            float remaining = 1;
             float value = 0;
             for (int i = 0; i < item.count; i++)
             {
                 // For example, with a config value of 20, two stacks give 0.2 + 0.16 = 0.36, shown
                 // as "-36%".
-                float v = progress * ConfigComponent.Instance.Get<BuffConfig>(2004).value * 0.01f;
-                progress -= v;
+                float v = remaining * ConfigComponent.Instance.Get<BuffConfig>(2004).value * 0.01f;
+                remaining -= v;
                 value += v;
             }
             // The cast truncates, so 35.9% is shown as 35.

@@ -21,7 +21,7 @@ namespace Mono
         private Transition _t0;
 
         private List<RealtimeRankWidget> _realtimeRankWidgets;
-        private RealtimeRankWidget _realtimeRankWidget;
+        private RealtimeRankWidget _playerRankWidget;
 
         private GGraph _gGraph1;
         private GGraph _gGraph2;
@@ -58,7 +58,7 @@ namespace Mono
             _realtimeRankWidgets.Add(UIManager.Instance.CreateGComponent<RealtimeRankWidget>(mainView.GetChild("n11").asCom, this));
             _realtimeRankWidgets.Add(UIManager.Instance.CreateGComponent<RealtimeRankWidget>(mainView.GetChild("n12").asCom, this));
             _realtimeRankWidgets.Add(UIManager.Instance.CreateGComponent<RealtimeRankWidget>(mainView.GetChild("n13").asCom, this));
-            _realtimeRankWidget = UIManager.Instance.CreateGComponent<RealtimeRankWidget>(mainView.GetChild("n14").asCom, this);
+            _playerRankWidget = UIManager.Instance.CreateGComponent<RealtimeRankWidget>(mainView.GetChild("n14").asCom, this);
         }
 
         public override CTask<bool> Init()
@@ -70,7 +70,7 @@ namespace Mono
                 realtimeRankWidget.InitWithNoData();
             }
 
-            _realtimeRankWidget.InitWithNoData();
+            _playerRankWidget.InitWithNoData();
             
             return base.Init();
         }
@@ -112,11 +112,11 @@ namespace Mono
                 // for example "10:00".
                 if (_time % 60 >= 10)
                 {
-                    _countdownTextField.text = $"{Mathf.FloorToInt(_time / 60):00}:{_time % 60}";
+                    _countdownTextField.text = $"{_time / 60:00}:{_time % 60}";
                 }
                 else
                 {
-                    _countdownTextField.text = $"{Mathf.FloorToInt(_time / 60):00}:0{_time % 60}";
+                    _countdownTextField.text = $"{_time / 60:00}:0{_time % 60}";
                 }
             }
             
@@ -193,13 +193,13 @@ namespace Mono
             {
                 // The kill count of allRoleComponents[0] is the scale that RealtimeRankWidget uses
                 // for widths.
-                var count = GamePlayComponent.Instance.allRoleComponents[0].roleInfo.killCount;
+                var maxKill = GamePlayComponent.Instance.allRoleComponents[0].roleInfo.killCount;
                 for (int i = 0; i < _realtimeRankWidgets.Count; i++)
                 {
                     // Roles with no kills are hidden rather than listed.
                     if (list[i].killCount > 0)
                     {
-                        _realtimeRankWidgets[i].InitWithRoleInfo(list[i], count);
+                        _realtimeRankWidgets[i].InitWithRoleInfo(list[i], maxKill);
                     }
                     else
                     {
@@ -211,11 +211,11 @@ namespace Mono
                 // least one kill.
                 if (list.Count > 3 && list[3].killCount > 0)
                 {
-                    _realtimeRankWidget.InitWithRoleInfo(list[3], count);
+                    _playerRankWidget.InitWithRoleInfo(list[3], maxKill);
                 }
                 else
                 {
-                    _realtimeRankWidget.InitWithNoData();
+                    _playerRankWidget.InitWithNoData();
                 }
             }
             
@@ -227,24 +227,24 @@ namespace Mono
                 _t0.Play();
             }
             
-            var roleInfo1 = (RoleInfo)eventArgs.Args[0];
-            var roleInfo2 = (RoleInfo)eventArgs.Args[1];
+            var killerInfo = (RoleInfo)eventArgs.Args[0];
+            var victimInfo = (RoleInfo)eventArgs.Args[1];
 
             Tuple<string, string> tuple;
 
             // The local player's name is replaced by a localized string on whichever side they
             // appear.
-            if (ReferenceEquals(roleInfo1, GamePlayComponent.Instance.roleComponent.roleInfo))
+            if (ReferenceEquals(killerInfo, GamePlayComponent.Instance.roleComponent.roleInfo))
             {
-                tuple = new Tuple<string, string>(LanguageHelper.GetLanguage(1201), roleInfo2.name);
+                tuple = new Tuple<string, string>(LanguageHelper.GetLanguage(1201), victimInfo.name);
             }
-            else if (ReferenceEquals(roleInfo2, GamePlayComponent.Instance.roleComponent.roleInfo))
+            else if (ReferenceEquals(victimInfo, GamePlayComponent.Instance.roleComponent.roleInfo))
             {
-                tuple = new Tuple<string, string>(roleInfo1.name, LanguageHelper.GetLanguage(1201));
+                tuple = new Tuple<string, string>(killerInfo.name, LanguageHelper.GetLanguage(1201));
             }
             else
             {
-                tuple = new Tuple<string, string>(roleInfo1.name, roleInfo2.name);
+                tuple = new Tuple<string, string>(killerInfo.name, victimInfo.name);
             }
 
             _stack.Push(tuple);
@@ -267,7 +267,7 @@ namespace Mono
                 realtimeRankWidget.InitWithNoData();
             }
 
-            _realtimeRankWidget.InitWithNoData();
+            _playerRankWidget.InitWithNoData();
         }
 
         /// <summary>
@@ -328,7 +328,7 @@ namespace Mono
         /// </summary>
         private async void AddBuff(CustomEventArgs eventArgs)
         {
-            var skillConfig = (int)eventArgs.Args[0];
+            var buffID = (int)eventArgs.Args[0];
 
             var isOver = (bool)eventArgs.Args[1];
 
@@ -337,7 +337,7 @@ namespace Mono
                 return;
             }
 
-            switch (skillConfig)
+            switch (buffID)
             {
                 case 2001:
                     UIManager.Instance.ShowTips(LanguageHelper.GetLanguage(1023));

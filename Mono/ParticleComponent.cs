@@ -31,7 +31,7 @@ namespace Mono
         {
             try
             {
-                GameObject gameObject = await GObjectPool.Instance.FetchGObjectAsync(bundleName, prefab as string);
+                GameObject gameObject = await GObjectPool.Instance.FetchGObjectAsync(bundleName, prefab);
                 if (effectParent == null)
                 {
                     gameObject.transform.parent = _go.transform;
@@ -47,16 +47,16 @@ namespace Mono
                 {
                     // Expiry key is ClientFrame plus the duration in seconds times 1000; a 1.5 s
                     // effect adds 1500.
-                    long frame = TimeHelper.ClientFrame() + (long)(1000 * particle.main.duration);
+                    long endTime = TimeHelper.ClientFrame() + (long)(1000 * particle.main.duration);
                     CTask task = CTask.Create(true);
                     // Keys must be unique; two 2 s effects started on the same frame get +2000 and
                     // +2001.
-                    while (_cTasks.ContainsKey(frame))
+                    while (_cTasks.ContainsKey(endTime))
                     {
-                        frame++;
+                        endTime++;
                     }
-                    _cTasks.Add(frame, task);
-                    _particles.Add(frame, gameObject);
+                    _cTasks.Add(endTime, task);
+                    _particles.Add(endTime, gameObject);
                     // The caller resumes only when Update finds this key expired.
                     await task;
                 }
@@ -83,7 +83,7 @@ namespace Mono
             try
             {
                 CTask cTask = CTask.Create(true);
-                GameObject gameObject = await GObjectPool.Instance.FetchGObjectAsync(bundleName, prefab as string);
+                GameObject gameObject = await GObjectPool.Instance.FetchGObjectAsync(bundleName, prefab);
                 if (effectParent == null)
                 {
                     gameObject.transform.parent = _go.transform;
@@ -96,13 +96,13 @@ namespace Mono
                 particle.Play();
                 if (!particle.main.loop)
                 {
-                    long frame = TimeHelper.ClientFrame() + (long)(1000 * particle.main.duration);
-                    while (_cTasks.ContainsKey(frame))
+                    long endTime = TimeHelper.ClientFrame() + (long)(1000 * particle.main.duration);
+                    while (_cTasks.ContainsKey(endTime))
                     {
-                        frame++;
+                        endTime++;
                     }
-                    _cTasks.Add(frame, cTask);
-                    _particles.Add(frame, gameObject);
+                    _cTasks.Add(endTime, cTask);
+                    _particles.Add(endTime, gameObject);
                     await cTask;
                     callback?.Invoke();
                 }

@@ -15,26 +15,26 @@ namespace Mono
 
         public T Get<T>(string key) where T : class
         {
-            UnityEngine.Object i;
+            UnityEngine.Object obj;
             // Unknown keys yield null rather than throwing.
-            if (!dict.TryGetValue(key, out i))
+            if (!dict.TryGetValue(key, out obj))
             {
                 return null;
             }
 
             // A stored object of another type also yields null.
-            return i as T;
+            return obj as T;
         }
         
         public UnityEngine.Object GetObject(string key)
         {
-            UnityEngine.Object i;
-            if (!dict.TryGetValue(key, out i))
+            UnityEngine.Object obj;
+            if (!dict.TryGetValue(key, out obj))
             {
                 return null;
             }
 
-            return i;
+            return obj;
         }
 
         public void OnBeforeSerialize()

@@ -171,8 +171,8 @@ namespace Mono
                     obj.SetScale(1, 1);
                 else
                 {
-                    float ss = 1 + (1 - dist / obj.width) * 0.24f;
-                    obj.SetScale(ss, ss);
+                    float scale = 1 + (1 - dist / obj.width) * 0.24f;
+                    obj.SetScale(scale, scale);
                 }
             }
 
@@ -228,8 +228,8 @@ namespace Mono
                     obj.SetScale(1, 1);
                 else
                 {
-                    float ss = 1 + (1 - dist / obj.width) * 0.24f;
-                    obj.SetScale(ss, ss);
+                    float scale = 1 + (1 - dist / obj.width) * 0.24f;
+                    obj.SetScale(scale, scale);
                 }
             }
             

@@ -343,7 +343,7 @@ namespace Mono
             }
             else
             {
-                uiWindow = Activator.CreateInstance(typeof(UIWindow)) as UIWindow; 
+                uiWindow = new UIWindow(); 
                 // Click-to-front is turned off so that sortingOrder, set from the layer, decides
                 // stacking.
                 uiWindow.bringToFontOnClick = false;

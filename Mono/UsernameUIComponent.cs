@@ -124,8 +124,7 @@ namespace Mono
                     Vector2 b = (_screenPos - _center);
                     // The rotation turns the label to face along the direction from the centre to
                     // the enemy.
-                    var c = (Vector2.SignedAngle(a, b.normalized)) - 180;
-                    mainView.rotation =c;
+                    mainView.rotation = Vector2.SignedAngle(a, b.normalized) - 180;
                     return;
                 }
             }
