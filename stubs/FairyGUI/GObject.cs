@@ -122,8 +122,8 @@ namespace FairyGUI
             }
         }
 
-        // Not FairyGUI API: true when this object hangs under GRoot.inst, is visible with all its
-        // parents, and its GameObject is alive and active (a pooled/recycled view is not).
+        // True when this object hangs under GRoot.inst, is visible with all its parents, and (here)
+        // its GameObject is alive and active (a pooled/recycled view is not).
         public bool onStage
         {
             get

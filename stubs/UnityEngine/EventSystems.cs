@@ -35,10 +35,10 @@ namespace UnityEngine.EventSystems
         }
 
         // One result on the UI layer when the hit test reports UI under the pointer.
-        public void RaycastAll(PointerEventData eventDataPosition, List<RaycastResult> raycastResults)
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
-            if (uiHitTest == null || !uiHitTest(eventDataPosition.position)) return;
+            if (uiHitTest == null || !uiHitTest(eventData.position)) return;
             if (_uiObject == null)
             {
                 _uiObject = new GameObject("UI", true) { layer = LayerMask.NameToLayer("UI") };

@@ -47,7 +47,6 @@ namespace UnityEngine
                 }
                 return _streamingAssetsPath;
             }
-            set => _streamingAssetsPath = value;
         }
 
         public static string persistentDataPath

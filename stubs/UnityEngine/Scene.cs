@@ -92,8 +92,7 @@ namespace UnityEngine
             }
             else
             {
-                bool was = activeInHierarchy;
-                if (was) Lifecycle.Deactivate(this);
+                if (activeInHierarchy) Lifecycle.Deactivate(this);
                 _activeSelf = false;
             }
         }
